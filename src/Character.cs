@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public enum DialogWindowMode
+{
+    CharOnRight = 0,
+    TwoChar,
+    CharOnLeft,
+    NoChar
+}

@@ -1,0 +1,184 @@
+using UnityEngine;
+using System.Xml;
+using System.Collections.Generic;
+
+public class CreditsScene : Window
+{
+	public CreditsScene()
+	{
+	}
+
+	void Start()
+	{
+		System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo( "en-US" );
+
+		Screen.showCursor = false;
+	}
+
+	private bool CreditsObjectsParse( XmlNode node, GameObject parent,
+		ref GameObject newObject )
+	{
+		return true;
+	}
+
+	List<TextLabel> creditsTextsList = new List<TextLabel>(); 
+	
+	Sprite[] BackGround = new Sprite[6];
+	TextLabel creditsText;
+
+	float currTimePicture;
+	float currTimeText;	
+	
+	string[] textArray ; //массив слов для креди
+
+	string TEXT =
+GameRoot.Texts.GetString( 50059 ) + "|" + GameRoot.Texts.GetString( 50069 ) + "|\r\n|" + GameRoot.Texts.GetString( 50060 ) + "|" +
+GameRoot.Texts.GetString( 50070 ) + "|\r\n|" + GameRoot.Texts.GetString( 50061 ) + "|" + GameRoot.Texts.GetString( 50071 ) + "|\r\n|" +
+GameRoot.Texts.GetString( 50062 ) + "|" + GameRoot.Texts.GetString( 50072 ) + "|\r\n|" + GameRoot.Texts.GetString( 50063 ) + "|" +
+GameRoot.Texts.GetString( 50073 ) + "|" + GameRoot.Texts.GetString( 50074 ) + "|\r\n|" + GameRoot.Texts.GetString( 50064 ) + "|" +
+GameRoot.Texts.GetString( 50075 ) + "|" + GameRoot.Texts.GetString( 50076 ) + "|" + GameRoot.Texts.GetString( 50077 ) + "|" +
+GameRoot.Texts.GetString( 50078 ) + "|" + GameRoot.Texts.GetString( 50079 ) + "|" + GameRoot.Texts.GetString( 50080 ) + "|" +
+GameRoot.Texts.GetString( 50081 ) + "|" + GameRoot.Texts.GetString( 50082 ) + "|" + GameRoot.Texts.GetString( 50083 ) + "|" +
+GameRoot.Texts.GetString( 50084 ) + "|" + GameRoot.Texts.GetString( 50085 ) + "|" + GameRoot.Texts.GetString( 50086 ) + "|" +
+"\r\n|\r\n|" + GameRoot.Texts.GetString( 50065 ) + "|FFFFBZ\r\n|\r\n|" + GameRoot.Texts.GetString( 50066 ) + "|" +
+GameRoot.Texts.GetString( 50087 ) + "|\r\n|" + GameRoot.Texts.GetString( 50067 ) + "|" + GameRoot.Texts.GetString( 50088 ) + "|\r\n|" +
+GameRoot.Texts.GetString( 50068 ) + "|" + GameRoot.Texts.GetString( 50089 ) + "|" + GameRoot.Texts.GetString( 50090 ) + "|" +
+GameRoot.Texts.GetString( 50091 ) + "|" + GameRoot.Texts.GetString( 50092 );
+
+	public static CreditsScene Create( DynamicScene callScene,
+		DynamicScene.CrossSceneEffect effect )
+	{
+		GameObject newObject = new GameObject();
+		newObject.transform.parent = callScene.transform;
+		CreditsScene Creditsscene = newObject.AddComponent<CreditsScene>();
+
+		if( !Creditsscene.Initialize( 
+			callScene, new ParseNodeDeledate( Creditsscene.CreditsObjectsParse ),
+			"Credit/scene", effect, true ) )
+		{
+			Logger.Message( "Error create Credits scene." );
+			GameObject.DestroyImmediate( newObject );
+			return null;
+		}
+
+		Creditsscene.textArray = Creditsscene.TEXT.Split( '|' );
+		List<string> textList = new List<string>();
+
+		for( int i = 0; i < Creditsscene.textArray.GetLength( 0 ); i++ )
+		{
+			if( Creditsscene.textArray[i].Length > 1 )
+			{
+				textList.Add( Creditsscene.textArray[i] );
+			}
+		
+		}
+
+		for( int i = 0; i < textList.Count; i++ )
+		{			
+			if( i == 0 || i == 3 || i == 6 || i == 9 || i == 12 || i == 16 || i == 31 || i == 34 || i == 37 || i == 40 )
+			{
+				Creditsscene.creditsTextsList.Add( 
+					TextLabel.Create( newObject, "default", "red" ) );
+				Creditsscene.creditsTextsList[i].TextSize = 10;
+			}
+			else
+			{
+			Creditsscene.creditsTextsList.Add( 
+				TextLabel.Create( newObject, "default", "yellow" ) );
+				Creditsscene.creditsTextsList[i].TextSize = 7;
+			}
+			Creditsscene.creditsTextsList[i].Text = textList[i];
+			Creditsscene.creditsTextsList[i].name = "word" + i;
+			Creditsscene.creditsTextsList[i].Position = new Vector3( 350, ( -10 + -30 * i ), 0 );
+			Creditsscene.creditsTextsList[i].Depth = -37;
+		}
+
+		Creditsscene.GetButton( "BackButton" ).Depth = -37.1f;
+		Creditsscene.GetSprite( "PanelBack" ).Depth = -37f;
+		Creditsscene.GetButton( "1" ).Visible = false;
+		Creditsscene.GetButton( "1" ).Position = new Vector3( -100, -100, 1 );
+		Creditsscene.GetButton( "BackButton" ).OnPress += Creditsscene.OkPress;
+		Creditsscene.Depth = -35.1f;
+
+		Creditsscene.OnDestroyDelegate = new VoidDelegateVoid( 
+			delegate()
+		{
+			Creditsscene.Enabled = false;
+		} );
+
+		Creditsscene.ActionProcessing( string.Empty );
+
+		Creditsscene.Show( 0.5f );
+
+		return Creditsscene;
+	}
+
+	void OkPress()
+	{
+
+		TimeBomb.Create( GameRoot.Instance.gameObject, 0.2f ).OnTime += delegate()
+		{
+			DestroyImmediate();
+		};
+	}
+
+	#region Unity Events
+	void Update()
+	{
+		#region Смена задденго фона
+		currTimePicture += Time.deltaTime;
+		if( currTimePicture > 10 )
+		{
+			currTimePicture = 0;
+			int numb = Tools.Randomize.Int( 1, 6 );
+			for( int i = 1; i <= 6; i++ )
+			{
+				string str = "BackPicture" + i;
+				if( i == numb ) //выбираем заднюю
+				{
+					GetSprite( str ).Depth = -36;
+				}
+				else
+				{
+					GetSprite( str ).Depth = -35;
+				}
+			}
+		}
+		#endregion
+
+		#region Движение текста креди
+		currTimeText += Time.deltaTime;
+		if( creditsTextsList[0].transform.position.y < 30 * creditsTextsList.Count + 900 
+			&& currTimeText > 1 )
+		{
+			currTimeText = 0;
+			for( int i = 0; i < creditsTextsList.Count; i++ )	
+			{
+				Vector3 endPos = new Vector3( creditsTextsList[i].transform.position.x,
+				creditsTextsList[i].transform.position.y + 25, 0 );
+				creditsTextsList[i].ChangePosition( endPos, 1, ChangeType.StartToEnd );
+			}
+		}
+		if( creditsTextsList[0].transform.position.y == 30 * creditsTextsList.Count + 700 )
+		{
+			for( int i = 1; i <= 6; i++ )
+			{
+				string str = "BackPicture" + i;
+				GetSprite( str ).ChangeColor( new Color( 0, 0, 0, 1 ), 6.0f, ChangeType.StartToEnd );
+			}
+
+			GetSprite( "PanelBack" ).ChangeColor( new Color( 0, 0, 0, 1 ), 6.0f, ChangeType.StartToEnd );
+			GetButton( "BackButton" ).ChangeColor( new Color( 0, 0, 0, 1 ), 6.0f, ChangeType.StartToEnd );
+		}
+		if( creditsTextsList[0].transform.position.y == 30 * creditsTextsList.Count + 900 )
+		{
+			DestroyImmediate();
+		}
+		#endregion
+		if( !UpdateWindow() )
+		{
+			return;
+		}
+	}
+	#endregion
+}
