@@ -96,6 +96,11 @@ public class DynamicScene : ChangeListener
 	public DynamicScene CallScene {get {return mCallScene;}}
 	
 	private bool mActionComplete;
+	public void ActionProcessing()
+	{
+		ActionProcessing(string.Empty);
+	}
+	
 	public virtual void ActionProcessing(string str)
 	{
 		mActionComplete=true;
@@ -398,6 +403,11 @@ public class DynamicScene : ChangeListener
 		OnDestroyDelegate+=DestroyDynamicScene;
 		
 		return true;
+	}
+	
+	public bool Initialize(DynamicScene callScene, ParseNodeDeledate parseDelegate, string sceneFileName, CrossSceneEffect effect)
+	{
+		return Initialize(callScene, parseDelegate, sceneFileName, effect, true);
 	}
 	
 	public Sprite GetSprite(string name)

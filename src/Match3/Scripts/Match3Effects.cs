@@ -1,8 +1,7 @@
 using System;
 using System.Collections.Generic;
-using Tools;
+using Randomize = Tools.Randomize;
 using UnityEngine;
-using Tools.Changing;
 
 
 public class Match3Effects: Match3Field

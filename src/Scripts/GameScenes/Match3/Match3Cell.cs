@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Tools.Extensions;
-using Tools.Xml;
 
 public class Match3Cell : ChangeListener
 {

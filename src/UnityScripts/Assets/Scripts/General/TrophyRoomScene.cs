@@ -1,6 +1,5 @@
 #region Usings
 using UnityEngine;
-using Tools;
 using System.Collections.Generic;
 #endregion
 

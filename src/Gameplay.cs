@@ -1,0 +1,4 @@
+public static class Gameplay
+{
+	public const int M3F_LOCKS = 1;
+}

@@ -1,0 +1,41 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// Each test: a fresh engine world, its own save folder, the game started as the player starts it.
+public abstract class GameTest : IDisposable
+{
+	protected readonly string SaveDir;
+	protected PlayerHost Host;
+
+	protected GameTest()
+	{
+		SaveDir = Path.Combine(Path.GetTempPath(), "hidden-island-tests", Guid.NewGuid().ToString("N"));
+		Environment.SetEnvironmentVariable("HIDDEN_ISLAND_SAVE_DIR", SaveDir);
+		Host = new PlayerHost();
+	}
+
+	// Starts the player again on the same save folder.
+	protected void Restart()
+	{
+		Host = new PlayerHost();
+	}
+
+	// A current profile at the given scenario place, and that level opened as the scenario opens it.
+	protected void Play(int chapter, int level)
+	{
+		GameRoot.Profiles.CreateProfile("tester", true);
+		GameRoot.Profiles.Current.Chapter = chapter;
+		GameRoot.Profiles.Current.Level = level;
+		GameRoot.ScenarioProgress();
+		Host.Wait(1);
+	}
+
+	public void Dispose()
+	{
+		Engine.Reset();
+	}
+}
