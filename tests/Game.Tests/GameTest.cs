@@ -34,6 +34,18 @@ public abstract class GameTest : IDisposable
 		Host.Wait(1);
 	}
 
+	// The first live component of that type (a scene, a window), or null.
+	protected static T Find<T>() where T : Component
+	{
+		foreach (GameObject o in Engine.AllObjects)
+		{
+			T c = o.GetComponent<T>();
+			if (c != null)
+				return c;
+		}
+		return null;
+	}
+
 	public void Dispose()
 	{
 		Engine.Reset();

@@ -1,0 +1,106 @@
+using UnityEngine;
+using Xunit;
+
+public class GameRootTests : GameTest
+{
+	void EnterName(string name)
+	{
+		Host.Type(name);
+		Host.Key("Return");
+		Host.Wait(1);
+	}
+
+	[Fact]
+	public void FirstStartAsksForANameAndTheNextStartGreetsIt()
+	{
+		Host.Wait(1);
+		Assert.NotNull(GameObject.Find("EnterProfileName"));
+		EnterName("Ann");
+		Assert.Null(GameObject.Find("EnterProfileName"));
+		Assert.Contains("\"Welcome, Ann\"", Host.Show());
+
+		Restart();
+		Host.Wait(1);
+		Assert.Null(GameObject.Find("EnterProfileName"));
+		Assert.Contains("\"Welcome, Ann\"", Host.Show());
+	}
+
+	[Fact]
+	public void NewGameAsksTheModeThenPlaysTheFirstLevelAndLaterContinues()
+	{
+		EnterName("Ann");
+		Host.Click(512, 480);
+		Host.Wait(0.5f);
+		Assert.NotNull(Find<AskTimeWindow>());
+		Host.Click(624, 320);
+		Host.Wait(1);
+		Profile profile = GameRoot.Profiles.Current;
+		Assert.False(profile.IsTimeMode);
+		Assert.True(profile.GameplaySelected);
+		Assert.Equal(1, profile.Level);
+		Assert.NotNull(Find<MapScene>());
+		Assert.Null(Find<MainMenu>());
+
+		GameRoot.CreateMainMenu();
+		Host.Wait(1);
+		Host.Click(512, 480);
+		Host.Wait(1);
+		Assert.Null(Find<AskTimeWindow>());
+		Assert.NotNull(Find<HiddenScene>());
+	}
+
+	[Fact]
+	public void TimedAnswerIsSavedAndEscapeClosesTheModeQuestion()
+	{
+		EnterName("Ann");
+		Host.Click(512, 480);
+		Host.Wait(0.5f);
+		Host.Key("Escape");
+		Host.Wait(0.5f);
+		Assert.Null(Find<AskTimeWindow>());
+		Assert.False(GameRoot.Profiles.Current.GameplaySelected);
+		Assert.NotNull(Find<MainMenu>());
+
+		Host.Click(512, 480);
+		Host.Wait(0.5f);
+		Host.Click(400, 320);
+		Host.Wait(1);
+		Assert.True(GameRoot.Profiles.Current.IsTimeMode);
+		Assert.NotNull(Find<MapScene>());
+	}
+
+	[Fact]
+	public void PauseShowsAndRemovesThePauseWindow()
+	{
+		EnterName("Ann");
+		Host.Pause(true);
+		Host.Wait(0.5f);
+		Assert.Contains("\"Game paused\"", Host.Show());
+		Host.Pause(false);
+		Host.Wait(0.5f);
+		Assert.DoesNotContain("Game paused", Host.Show());
+		Assert.Null(Find<PauseWindow>());
+	}
+
+	[Fact]
+	public void ScenarioStartsANewProfileAtItsFirstLevelAndMovesOnThroughChapters()
+	{
+		GameRoot.Profiles.CreateProfile("Bob", true);
+		Profile profile = GameRoot.Profiles.Current;
+		Assert.Equal(-1, profile.Level);
+		Assert.Equal(0, profile.Chapter);
+
+		profile.Level = 3;
+		GameRoot.IncLevel();
+		Assert.Equal(0, profile.Chapter);
+		Assert.Equal(4, profile.Level);
+		GameRoot.IncLevel();
+		Assert.Equal(1, profile.Chapter);
+		Assert.Equal(0, profile.Level);
+
+		profile.Chapter = 4;
+		GameRoot.IncLevel();
+		Assert.Equal(4, profile.Chapter);
+		Assert.Equal(0, profile.Level);
+	}
+}
