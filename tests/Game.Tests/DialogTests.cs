@@ -17,45 +17,79 @@ public class DialogTests : GameTest
 		return sb.ToString();
 	}
 
-	void NextPhrase()
+	void Next()
 	{
 		Host.Click(512, 384);
 		Host.Wait(0.6f);
 	}
 
-	[Fact]
-	public void NextPhraseFollowsTheAnswer()
+	void Map(string action)
 	{
-		Dialog dlg = GameRoot.Dialogs.Create(10);
-		dlg.Show();
+		GameRoot.Profiles.CreateProfile("tester", true);
+		GameRoot.Profiles.Current.Chapter = 0;
+		GameRoot.Profiles.Current.Level = 1;
+		GameRoot.CreateMap(action);
 		Host.Wait(0.5f);
-		Assert.Equal(1003, dlg.Phrase.TextID);
-		Assert.Contains(GameRoot.Texts.GetString(1003), ScreenText());
-		NextPhrase();
-		Assert.Equal(1004, dlg.Phrase.TextID);
-		Assert.Contains(GameRoot.Texts.GetString(1004), ScreenText());
-		Assert.DoesNotContain(GameRoot.Texts.GetString(1003), ScreenText());
 	}
 
 	[Fact]
-	public void AnswerContinuesInAnotherDialog()
+	public void StoryDialogOfTheFirstMap()
 	{
-		Dialog dlg = GameRoot.Dialogs.Create(1, -1);
-		dlg.Show();
-		Host.Wait(0.5f);
-		NextPhrase();
-		Assert.Equal(1001, dlg.Phrase.TextID);
+		Play(0, 0);
+		Host.Wait(1.5f);
+		Assert.True(GameRoot.Dialogs.DialogRun);
+		Assert.Contains(GameRoot.Texts.GetString(1000), ScreenText());
+		Assert.Contains("Char0_sprite", Host.Show());
+		Next();
+		Assert.Contains(GameRoot.Texts.GetString(1001), ScreenText());
 		Assert.Contains(GameRoot.Texts.GetString(1002), ScreenText());
-		NextPhrase();
-		Assert.Equal(GameRoot.Dialogs.GetDialogPhrase(10, -1).TextID, dlg.Phrase.TextID);
+		Assert.Contains("Char1_sprite", Host.Show());
+		Assert.DoesNotContain("Char0_sprite", Host.Show());
+		Next();
 		Assert.Contains(GameRoot.Texts.GetString(1003), ScreenText());
+		Next();
+		Next();
+		Assert.Contains(GameRoot.Texts.GetString(1005), ScreenText());
+		Next();
+		Assert.False(GameRoot.Dialogs.DialogRun);
+		Assert.DoesNotContain("Window_sprite", Host.Show());
+		Assert.DoesNotContain("Char2_sprite", Host.Show());
+		Vector3 building = GameObject.Find("Building0").transform.position;
+		Host.Click(building.x, building.y);
+		Host.Wait(1);
+		Assert.Null(GameObject.Find("Map"));
+	}
+
+	[Fact]
+	public void AnswerActionRunsInAShowDialogAction()
+	{
+		Map("ShowDialog_9");
+		Next();
+		Assert.Contains(GameRoot.Texts.GetString(1022), ScreenText());
+		Next();
+		Assert.Equal(2, GameRoot.Profiles.Current.Level);
+		Assert.False(GameRoot.Dialogs.DialogRun);
+	}
+
+	[Fact]
+	public void DialogOpenedByIdRunsNoAction()
+	{
+		Map(string.Empty);
+		GameRoot.Dialogs.Create(9).Show();
+		Host.Wait(0.5f);
+		Next();
+		Next();
+		Assert.Equal(1, GameRoot.Profiles.Current.Level);
+		Assert.False(GameRoot.Dialogs.DialogRun);
 	}
 
 	[Fact]
 	public void UnknownDialogIsNull()
 	{
+		Map("ShowDialog_999");
 		Assert.Null(GameRoot.Dialogs.Create(999, -1));
 		Assert.Null(GameRoot.Dialogs.GetDialogPhrase(1, 5));
 		Assert.False(GameRoot.Dialogs.DialogRun);
+		Assert.NotNull(GameObject.Find("Map"));
 	}
 }

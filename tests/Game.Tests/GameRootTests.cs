@@ -29,7 +29,7 @@ public class GameRootTests : GameTest
 	public void NewGameAsksTheModeThenPlaysTheFirstLevelAndLaterContinues()
 	{
 		EnterName("Ann");
-		Host.Click(512, 480);
+		Host.Click(160, 480);
 		Host.Wait(0.5f);
 		Assert.NotNull(Find<AskTimeWindow>());
 		Host.Click(624, 320);
@@ -43,7 +43,7 @@ public class GameRootTests : GameTest
 
 		GameRoot.CreateMainMenu();
 		Host.Wait(1);
-		Host.Click(512, 480);
+		Host.Click(160, 480);
 		Host.Wait(1);
 		Assert.Null(Find<AskTimeWindow>());
 		Assert.NotNull(Find<HiddenScene>());
@@ -53,7 +53,7 @@ public class GameRootTests : GameTest
 	public void TimedAnswerIsSavedAndEscapeClosesTheModeQuestion()
 	{
 		EnterName("Ann");
-		Host.Click(512, 480);
+		Host.Click(160, 480);
 		Host.Wait(0.5f);
 		Host.Key("Escape");
 		Host.Wait(0.5f);
@@ -61,7 +61,7 @@ public class GameRootTests : GameTest
 		Assert.False(GameRoot.Profiles.Current.GameplaySelected);
 		Assert.NotNull(Find<MainMenu>());
 
-		Host.Click(512, 480);
+		Host.Click(160, 480);
 		Host.Wait(0.5f);
 		Host.Click(400, 320);
 		Host.Wait(1);

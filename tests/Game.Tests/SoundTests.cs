@@ -10,6 +10,7 @@ public class SoundTests : GameTest
 		GameRoot.Profiles.CreateProfile("tester", true);
 		GameRoot.Profiles.Save();
 		Restart();
+		Host.Wait(1);
 	}
 
 	AudioSource Music { get { return GameObject.Find("Music").GetComponent<AudioSource>(); } }
@@ -49,7 +50,7 @@ public class SoundTests : GameTest
 		Restart();
 		Assert.Equal(0.35f, Music.volume, 3);
 		Assert.Equal(0.65f, GameRoot.Profiles.CurrentSoundVolue, 3);
-		Assert.Equal(!full, Screen.fullScreen);
+		Assert.Equal(!full, GameRoot.Profiles.CurrentFullScreen);
 	}
 
 	[Fact]

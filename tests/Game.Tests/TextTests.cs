@@ -18,6 +18,10 @@ public class TextTests : GameTest
 	[Fact]
 	public void ExitShowsTheWrappedQuestion()
 	{
+		GameRoot.Profiles.CreateProfile("tester", true);
+		GameRoot.Profiles.Save();
+		Restart();
+		Host.Wait(1);
 		WinButton exit = GameObject.Find("ExitButton").GetComponent<WinButton>();
 		Host.Click(exit.Position.x + exit.ActiveRect.x + exit.ActiveRect.width / 2, exit.Position.y + exit.ActiveRect.y + exit.ActiveRect.height / 2);
 		Host.Wait(0.5f);
