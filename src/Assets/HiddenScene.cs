@@ -312,7 +312,6 @@ public class HiddenScene : DynamicScene
 				{
 					if(!CollectOne(taskId))
 					{
-						GameRoot.SoundSystem.PlaySound("ho_wrong_click");
 						return;
 					}
 				}

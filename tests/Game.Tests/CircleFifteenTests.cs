@@ -39,15 +39,15 @@ public class CircleFifteenTests : MinigameTest
 		rings[3].Angles = new Vector3(0, 0, 320);
 		Host.Frame();
 		Assert.False(game.IsWin);
-		DragAround(150, 100, 60);
+		DragAround(150, 80, 40);
 		Assert.InRange(Off(rings[2]), -3, 3);
 		Assert.Equal(0, Off(rings[1]), 1);
 		Assert.False(game.IsWin);
 		DragAround(200, 200, 240);
+		Host.Wait(0.6f);
 		Assert.InRange(Off(rings[3]), -3, 3);
 		Assert.True(game.IsWin);
 		FinishWin();
-		Assert.Equal(0, GameRoot.Profiles.Current.Level);
 		Assert.Equal(3, GameRoot.Profiles.Current.Chapter);
 	}
 

@@ -52,7 +52,6 @@ public class HiddenObjectTests : GameTest
 		float[] xy = { 160, 512, 336, 272, 528, 592, 704, 384, 864, 224, 912, 592 };
 		for (int i = 0; i < xy.Length; i += 2)
 			Host.Click(xy[i], xy[i + 1]);
-		Host.Wait(2);
 	}
 
 	[Fact]
@@ -89,6 +88,9 @@ public class HiddenObjectTests : GameTest
 	public void LastObjectEndsTheLevelAndOkShowsTheShip()
 	{
 		CollectAll();
+		Assert.False(Playing("ho_wrong_click"));
+		Host.Wait(2);
+		Assert.NotNull(GameObject.Find("levelHOend"));
 		Assert.Contains(TrophyType.OneHO, GameRoot.Profiles.Current.Trophy);
 		Assert.Equal(2, GameRoot.Profiles.Current.ShipProgress);
 		Press("OkButton");
@@ -101,6 +103,7 @@ public class HiddenObjectTests : GameTest
 	{
 		GameRoot.Profiles.Current.ShipProgress = 4;
 		CollectAll();
+		Host.Wait(2);
 		Press("OkButton");
 		Host.Wait(0.5f);
 		Assert.Null(GameObject.Find("Ship"));
@@ -131,5 +134,6 @@ public class HiddenObjectTests : GameTest
 		Assert.True(WrongClick(1030, 416));
 		Assert.True(WrongClick(528, 770));
 		Assert.True(WrongClick(160, 256));
+		Assert.False(WrongClick(300, 20));
 	}
 }

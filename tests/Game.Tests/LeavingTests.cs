@@ -41,6 +41,7 @@ public class LeavingTests : GameTest
 
 	[Theory]
 	[InlineData(0, 1)]
+	[InlineData(0, 2)]
 	[InlineData(0, 3)]
 	public void MenuButtonAsksAndYesOpensMainMenu(int chapter, int level)
 	{

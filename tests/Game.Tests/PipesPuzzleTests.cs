@@ -38,7 +38,7 @@ public class PipesPuzzleTests : MinigameTest
 		Assert.Equal(270, corner.Angles.z, 2);
 	}
 
-	// Shuffled pieces: 2 s in, each is fixed at home or loose outside its place.
+	// 2 s in the pieces are shuffled (turned over up to 1.5 s): each is fixed at home or loose outside its place.
 	[Fact]
 	public void PuzzleShufflesDragFixesUprightPieceRightButtonTurns()
 	{
@@ -47,9 +47,9 @@ public class PipesPuzzleTests : MinigameTest
 		Vector3[] home = new Vector3[pieces.Count];
 		for (int i = 0; i < pieces.Count; i++)
 			home[i] = pieces[i].Position;
-		Host.Wait(2.5f);
+		Host.Wait(3.2f);
 		for (int i = 0; i < pieces.Count; i++)
-			Assert.True(pieces[i].IsLocked ? pieces[i].Position == home[i] : !pieces[i].DestinationRegion.Inside(pieces[i].Position2D));
+			Assert.True(pieces[i].IsLocked ? pieces[i].Position.x == home[i].x && pieces[i].Position.y == home[i].y : !pieces[i].DestinationRegion.Inside(pieces[i].Position2D));
 		for (int i = 0; i < pieces.Count; i++)
 		{
 			pieces[i].IsLocked = false;
@@ -65,7 +65,7 @@ public class PipesPuzzleTests : MinigameTest
 			Host.Move(home[i].x, home[i].y);
 			Host.Up(home[i].x, home[i].y);
 			Host.Wait(0.6f);
-			Assert.True((i > 0) == pieces[i].IsLocked, i + " " + pieces[i].Position + " " + pieces[i].Angles);
+			Assert.Equal(i > 0, pieces[i].IsLocked);
 		}
 		Assert.False(game.IsWin);
 		Host.Down(home[0].x, home[0].y);

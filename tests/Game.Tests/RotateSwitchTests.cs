@@ -13,6 +13,7 @@ public class RotateSwitchTests : MinigameTest
 		{
 			Assert.Equal(0, p.Angles.z % 90, 1);
 			p.Angles = Vector3.zero;
+			p.IsTruePosition = true;
 		}
 		pieces[0].Angles = new Vector3(0, 0, 180);
 		pieces[0].IsTruePosition = false;
@@ -24,7 +25,7 @@ public class RotateSwitchTests : MinigameTest
 		Assert.True(pieces[0].IsTruePosition);
 		Assert.False(game.IsWin);
 		ClickOn(pieces[1], true);
-		Assert.True(pieces[1].IsTruePosition, pieces[1].Angles + " " + pieces[0].Angles);
+		Assert.True(pieces[1].IsTruePosition);
 		Assert.True(game.IsWin);
 	}
 

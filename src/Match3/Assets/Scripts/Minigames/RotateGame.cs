@@ -89,7 +89,7 @@ public class RotateGame : MinigameAbstract
 
                 RotateRight(Element).OnFinish = delegate()
                 {
-                    if ((Mathf.Abs(mSelected.Angles.z-350)<10) || (Mathf.Abs(mSelected.Angles.z) <= 10))
+                    if ((Mathf.Abs(mSelected.Angles.z-350)<10) || (Mathf.Abs(mSelected.Angles.z) <= 20))
                     {
                         mSelected.IsTruePosition = true;
                     }
