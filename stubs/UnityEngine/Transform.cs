@@ -21,6 +21,8 @@ namespace UnityEngine
             set
             {
                 if ((object)value == (object)mParent) return;
+                for (Transform t = value; (object)t != null; t = t.mParent)
+                    if ((object)t == (object)this) { Debug.LogError("Setting the parent of " + name + " would make a cycle; ignored."); return; }
                 Vector3 pos = position, scale = lossyScale;
                 Quaternion rot = rotation;
                 Detach();

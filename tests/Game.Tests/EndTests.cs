@@ -1,19 +1,23 @@
 using UnityEngine;
 using Xunit;
 
-public class EndTests : GameTest, System.IDisposable
+public class EndTests : GameTest
 {
-	public new void Dispose()
-	{
-		MapScene.EngGameMode = false;
-		base.Dispose();
-	}
-
 	[Fact]
 	public void TheLastLevelSailsTheShipRollsTheCreditsAndBackOpensTheMenu()
 	{
-		Play(4, 0);
-		Host.Wait(12);
+		GameRoot.Profiles.CreateProfile("tester", true);
+		Profile p = GameRoot.Profiles.Current;
+		p.Chapter = 18;
+		p.Level = 0;
+		p.Build = 17;
+		GameRoot.ScenarioProgress();
+		Host.Wait(1);
+		Sprite ship = Find<MapScene>().GetSprite("Ship");
+		Assert.True(ship.Visible);
+		float shipY = ship.Position.y;
+		Host.Wait(11);
+		Assert.True(ship.Position.y < shipY);
 		CreditsScene credits = Find<CreditsScene>();
 		Assert.NotNull(credits);
 		Assert.True(MapScene.EngGameMode);
@@ -31,7 +35,7 @@ public class EndTests : GameTest, System.IDisposable
 	{
 		GameRoot.Profiles.CreateProfile("tester", true);
 		Profile p = GameRoot.Profiles.Current;
-		p.Chapter = 4;
+		p.Chapter = 18;
 		p.Level = 0;
 		p.GameplaySelected = true;
 		MapScene.EngGameMode = true;
@@ -41,7 +45,7 @@ public class EndTests : GameTest, System.IDisposable
 		Host.Wait(1);
 		Assert.Null(Find<RePlayWindow>());
 		Assert.Same(p, GameRoot.Profiles.Current);
-		Assert.Equal(4, p.Chapter);
+		Assert.Equal(18, p.Chapter);
 		Host.Click(160, 480);
 		Host.Wait(1);
 		Host.Click(402, 380);

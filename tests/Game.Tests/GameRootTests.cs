@@ -98,9 +98,9 @@ public class GameRootTests : GameTest
 		Assert.Equal(1, profile.Chapter);
 		Assert.Equal(0, profile.Level);
 
-		profile.Chapter = 4;
+		profile.Chapter = 18;
 		GameRoot.IncLevel();
-		Assert.Equal(4, profile.Chapter);
+		Assert.Equal(18, profile.Chapter);
 		Assert.Equal(0, profile.Level);
 	}
 }

@@ -15,6 +15,9 @@ public abstract class GameTest : IDisposable
 	{
 		SaveDir = Path.Combine(Path.GetTempPath(), "hidden-island-tests", Guid.NewGuid().ToString("N"));
 		Environment.SetEnvironmentVariable("HIDDEN_ISLAND_SAVE_DIR", SaveDir);
+		TrophyRoom.TrophyAdd = 0;
+		MapScene.EngGameMode = false;
+		MapScene.ShowHelpWindow = false;
 		Host = new PlayerHost();
 	}
 

@@ -1,14 +1,8 @@
 using UnityEngine;
 using Xunit;
 
-public class TrophyTests : GameTest, System.IDisposable
+public class TrophyTests : GameTest
 {
-	public new void Dispose()
-	{
-		TrophyRoom.TrophyAdd = 0;
-		base.Dispose();
-	}
-
 	bool Shown(string name)
 	{
 		GameObject o = GameObject.Find(name);
