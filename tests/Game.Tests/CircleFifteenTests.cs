@@ -5,20 +5,21 @@ using Xunit;
 
 public class CircleFifteenTests : MinigameTest
 {
-	// Pointer on a circle of radius r around the rings' centre (drawn at 556,421).
-	void At(float r, float deg)
-	{
-		Host.Move(556 + r * Mathf.Cos(deg * Mathf.Deg2Rad), 421 + r * Mathf.Sin(deg * Mathf.Deg2Rad));
-	}
-
+	// Drags on a circle of radius r around the rings' centre (drawn at 556,421), 2 degrees a frame.
 	void DragAround(float r, float from, float to)
 	{
-		At(r, from);
-		Host.Down(556 + r * Mathf.Cos(from * Mathf.Deg2Rad), 421 + r * Mathf.Sin(from * Mathf.Deg2Rad));
-		for (float a = from; Math.Abs(a - to) > 0.1f; a += Math.Sign(to - from) * 2)
-			At(r, a);
-		At(r, to);
-		Host.Up(556 + r * Mathf.Cos(to * Mathf.Deg2Rad), 421 + r * Mathf.Sin(to * Mathf.Deg2Rad));
+		for (float a = from; ; a += Math.Sign(to - from) * 2)
+		{
+			float x = 556 + r * Mathf.Cos(a * Mathf.Deg2Rad), y = 421 + r * Mathf.Sin(a * Mathf.Deg2Rad);
+			if (a == from)
+				Host.Down(x, y);
+			Host.Move(x, y);
+			if (a == to)
+			{
+				Host.Up(x, y);
+				return;
+			}
+		}
 	}
 
 	static float Off(MinigameObject ring)
