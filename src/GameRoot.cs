@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Xml;
 using UnityEngine;
@@ -25,6 +26,7 @@ public class GameRoot : MonoBehaviour
 
 	private static DynamicScene mScene;
 	private static PauseWindow mPause;
+	private static List<KeyValuePair<ChangeListener, bool>> mPausedStates = new List<KeyValuePair<ChangeListener, bool>>();
 	private static Sprite mCursor;
 	private static XmlNodeList mChapters;
 
@@ -69,12 +71,19 @@ public class GameRoot : MonoBehaviour
 	{
 		if (pause && mPause == null)
 		{
+			mPausedStates.Clear();
+			foreach (ChangeListener cl in mScene.GetComponentsInChildren<ChangeListener>())
+				mPausedStates.Add(new KeyValuePair<ChangeListener, bool>(cl, cl.Enabled));
 			mPause = PauseWindow.Create(mScene, DynamicScene.CrossSceneEffect.Dark);
 		}
 		else if (!pause && mPause != null)
 		{
 			mPause.DestroyImmediate();
 			mPause = null;
+			// closing the pause window enabled the whole scene: give back what a question or a dialog held disabled
+			foreach (KeyValuePair<ChangeListener, bool> state in mPausedStates)
+				if (state.Key != null)
+					state.Key.Enabled = state.Value;
 		}
 	}
 
@@ -94,6 +103,7 @@ public class GameRoot : MonoBehaviour
 
 	private static void CloseScene()
 	{
+		Dialogs.Close();
 		if (mScene != null)
 			Object.Destroy(mScene.gameObject);
 		mScene = null;
@@ -121,7 +131,8 @@ public class GameRoot : MonoBehaviour
 	{
 		Profile profile = Profiles.Current;
 		profile.Level++;
-		if (profile.Level >= Levels(profile.Chapter).Count)
+		// past the end of a replayed chapter ScenarioProgress gives back the saved progress
+		if (profile.Level >= Levels(profile.Chapter).Count && !profile.Replaying)
 		{
 			if (profile.Chapter + 1 < mChapters.Count)
 			{
@@ -141,6 +152,8 @@ public class GameRoot : MonoBehaviour
 		Profile profile = Profiles.Current;
 		if (profile.Level < 0)
 			profile.Level = 0;
+		if (profile.Level >= Levels(profile.Chapter).Count)
+			profile.RestoreState();
 		Profiles.Save();
 
 		XmlNode level = Levels(profile.Chapter)[profile.Level];
@@ -170,7 +183,11 @@ public class GameRoot : MonoBehaviour
 		case "FifteenGame": mScene = FifteenGame.Create(parent, scene, action, effect); break;
 		case "RotateGame": mScene = RotateGame.Create(parent, scene, action, effect); break;
 		case "SwitchGame": mScene = SwitchGame.Create(parent, scene, action, effect); break;
-		default: mScene = DynamicScene.CreateDynamic(null, scene, action, effect); break;
+		default:
+			mScene = DynamicScene.CreateDynamic(null, scene, action, effect);
+			if (mScene != null)
+				mScene.Show(0.5f);
+			break;
 		}
 		if (mScene == null)
 			Logger.Message("GameRoot", "Level " + profile.Chapter + "/" + profile.Level + " failed to open: " + scene);

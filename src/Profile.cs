@@ -40,6 +40,8 @@ public class Profile
 		Name = name;
 	}
 
+	public bool Replaying { get { return mState != null; } }
+
 	//------------------------------------------------------------------------
 	public void SaveState()
 	{

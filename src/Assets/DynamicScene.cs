@@ -267,7 +267,7 @@ public class DynamicScene : ChangeListener
 								ship.ChangePosition(new Vector3(212f, -100f, 0), 10f, ChangeType.StartToEnd).OnFinish+=delegate()
 								{
 									CreditsScene cs=CreditsScene.Create(this, DynamicScene.CrossSceneEffect.None);
-									cs.GetButton("BackButton").OnPress+=delegate() {Enabled=true; GameRoot.CreateMainMenu();};
+									cs.OnDestroyDelegate+=delegate() {Enabled=true; GameRoot.CreateMainMenu();};
 									MapScene.EngGameMode=true;
 								};
 							}

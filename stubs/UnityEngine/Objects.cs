@@ -41,6 +41,14 @@ namespace UnityEngine
         public override string name { get { return mGameObject.name; } set { mGameObject.name = value; } }
         public T GetComponent<T>() where T : Component { return mGameObject.GetComponent<T>(); }
         public Component GetComponent(Type type) { return mGameObject.GetComponent(type); }
+        // This object's and its children's, parents before their children (Unity's order).
+        public T[] GetComponentsInChildren<T>() where T : Component
+        {
+            List<T> found = new List<T>();
+            foreach (Component c in mGameObject.GetComponents(typeof(T))) found.Add((T)c);
+            foreach (Transform child in transform) found.AddRange(child.GetComponentsInChildren<T>());
+            return found.ToArray();
+        }
 
         internal override void DestroyNow()
         {

@@ -61,6 +61,34 @@ public class DialogTests : GameTest
 	}
 
 	[Fact]
+	public void LeavingTheMapEndsItsDialog()
+	{
+		Play(0, 0);
+		Host.Wait(1.5f);
+		Assert.True(GameRoot.Dialogs.DialogRun);
+		Host.Click(110, 743);
+		Host.Wait(0.5f);
+		Host.Click(402, 283);
+		Host.Wait(1);
+		Assert.NotNull(Find<MainMenu>());
+		Assert.False(GameRoot.Dialogs.DialogRun);
+		Assert.Null(Find<Dialog>());
+		Assert.DoesNotContain("Window_sprite", Host.Show());
+		Assert.DoesNotContain("Char", Host.Show());
+		Host.Click(160, 340);
+		Host.Wait(0.5f);
+		Assert.NotNull(Find<OptionsWindow>());
+	}
+
+	[Fact]
+	public void TheStorySceneShowsUnderItsDialog()
+	{
+		Play(0, 4);
+		Assert.Equal(1f, GameObject.Find("Story1").GetComponent<DynamicScene>().GetSprite("Back").MainColor.a);
+		Assert.Contains(GameRoot.Texts.GetString(1020), ScreenText());
+	}
+
+	[Fact]
 	public void AnswerActionRunsInAShowDialogAction()
 	{
 		Map("ShowDialog_9");

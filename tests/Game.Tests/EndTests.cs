@@ -31,6 +31,19 @@ public class EndTests : GameTest
 	}
 
 	[Fact]
+	public void CreditsThatRollToTheirEndOpenTheMenuOnce()
+	{
+		GameRoot.Profiles.CreateProfile("tester", true);
+		GameRoot.Profiles.Current.Chapter = 18;
+		GameRoot.ScenarioProgress();
+		Host.Wait(12);
+		Assert.NotNull(Find<CreditsScene>());
+		Host.Wait(100);
+		Assert.Null(Find<CreditsScene>());
+		Assert.Single(System.Array.FindAll(Engine.AllObjects, o => o.GetComponent<MainMenu>() != null));
+	}
+
+	[Fact]
 	public void PlayAfterTheEndAsksToPlayAgain()
 	{
 		GameRoot.Profiles.CreateProfile("tester", true);

@@ -61,6 +61,8 @@ public class GameRootTests : GameTest
 		Assert.False(GameRoot.Profiles.Current.GameplaySelected);
 		Assert.NotNull(Find<MainMenu>());
 
+		Restart();
+		Host.Wait(1);
 		Host.Click(160, 480);
 		Host.Wait(0.5f);
 		Host.Click(400, 320);
@@ -70,9 +72,11 @@ public class GameRootTests : GameTest
 	}
 
 	[Fact]
-	public void PauseShowsAndRemovesThePauseWindow()
+	public void PauseShowsAndRemovesThePauseWindowAndTheQuestionKeepsTheScreen()
 	{
 		EnterName("Ann");
+		Host.Click(160, 270);
+		Host.Wait(0.5f);
 		Host.Pause(true);
 		Host.Wait(0.5f);
 		Assert.Contains("\"Game paused\"", Host.Show());
@@ -80,6 +84,15 @@ public class GameRootTests : GameTest
 		Host.Wait(0.5f);
 		Assert.DoesNotContain("Game paused", Host.Show());
 		Assert.Null(Find<PauseWindow>());
+		Host.Click(160, 340);
+		Host.Wait(0.5f);
+		Assert.Null(Find<OptionsWindow>());
+		Host.Key("Escape");
+		Host.Wait(0.5f);
+		Assert.Null(Find<AskExit>());
+		Host.Click(160, 340);
+		Host.Wait(0.5f);
+		Assert.NotNull(Find<OptionsWindow>());
 	}
 
 	[Fact]

@@ -204,4 +204,42 @@ public class ProfileTests : GameTest
 		Assert.Equal(2, p.Level);
 		Assert.Equal(3, p.ShipProgress);
 	}
+
+	[Fact]
+	public void TheEndOfAReplayedChapterGivesBackTheSavedProgress()
+	{
+		Host.Wait(0.5f);
+		Enter("Ann");
+		Profile p = GameRoot.Profiles.Current;
+		p.Chapter = 2;
+		p.Level = 1;
+		p.Build = 2;
+		p.ShipProgress = 4;
+		GameRoot.CreateMap(string.Empty);
+		Host.Wait(1);
+		Host.Click(230, 250);
+		Host.Wait(1);
+		p.Level = 4;
+		GameRoot.ScenarioProgress();
+		Host.Wait(1);
+		for (int i = 0; i < 2; i++)
+		{
+			Host.Click(512, 384);
+			Host.Wait(0.6f);
+		}
+		Host.Wait(2);
+		Assert.NotNull(Find<Match3Scene>());
+		Assert.Equal(new int[] { 2, 1, 4, 2 }, new int[] { p.Chapter, p.Level, p.ShipProgress, p.Build });
+		Assert.False(p.Replaying);
+		Assert.DoesNotContain("State=", File.ReadAllText(Path.Combine(SaveDir, "profiles.xml")));
+
+		// a level end that moves on twice stops at the restored place
+		p.SaveState();
+		p.Chapter = 0;
+		p.Level = 4;
+		GameRoot.IncLevel();
+		GameRoot.IncLevel();
+		GameRoot.ScenarioProgress();
+		Assert.Equal(new int[] { 2, 1 }, new int[] { p.Chapter, p.Level });
+	}
 }

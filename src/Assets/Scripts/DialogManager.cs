@@ -14,6 +14,7 @@ public class DialogManager
 	private Dictionary<int, XmlNode> mDialogs = new Dictionary<int, XmlNode>();
 	private Dictionary<int, Sprite> mCharacters = new Dictionary<int, Sprite>();
 	private Sprite mWindow = null;
+	private Dialog mDialog = null;
 
 	public DialogManager()
 	{
@@ -52,7 +53,28 @@ public class DialogManager
 		Dialog dlg = go.AddComponent<Dialog>();
 		dlg.Phrase = phrase;
 		DialogRun = true;
+		mDialog = dlg;
 		return dlg;
+	}
+
+	// ends a dialog that is still running, with its window and portraits (GameRoot closes it with its scene)
+	public void Close()
+	{
+		if (mDialog != null)
+		{
+			Object.Destroy(mDialog.gameObject);
+		}
+		foreach (Sprite spr in mCharacters.Values)
+		{
+			if (spr != null)
+			{
+				Object.Destroy(spr.gameObject);
+			}
+		}
+		mCharacters.Clear();
+		mDialog = null;
+		mWindow = null;
+		DialogRun = false;
 	}
 
 	// phrases are parsed on demand: PhrasePreset.Parse reads the default positions through GameRoot.Dialogs

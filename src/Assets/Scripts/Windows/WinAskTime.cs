@@ -60,6 +60,7 @@ public class AskTimeWindow : Window
         if (Input.GetKeyDown(KeyCode.Escape))
         {
             GameRoot.Profiles.Current.GameplaySelected = false;
+            GameRoot.Profiles.Save();
             Destroy(0.2f);
         }
 
