@@ -59,8 +59,9 @@ public class SoundManager
 	public TimeBomb PlaySound(string name)
 	{
 		AudioClip clip = LoadClip(name);
-		TimeBomb bomb = TimeBomb.Create(mRoot, clip != null ? clip.length : 0.0f);
-		if (clip != null)
+		AudioSource playing = mEffects.Find(delegate(AudioSource s) { return s != null && s.isPlaying && s.clip.name == name; });
+		TimeBomb bomb = TimeBomb.Create(mRoot, clip == null ? 0.0f : playing != null ? clip.length - playing.time : clip.length);
+		if (clip != null && playing == null)
 		{
 			mEffects.RemoveAll(delegate(AudioSource s) { return s == null; });
 			AudioSource source = bomb.gameObject.AddComponent<AudioSource>();

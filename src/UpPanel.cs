@@ -11,7 +11,7 @@ public class UpPanel : Window
     public static int frame;
 
     static bool IsStart = false;
-    static bool IsPulse;
+    bool IsPulse;
     public bool IsTimeEnd;
     
 	public string SceneName = string.Empty;

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -83,6 +84,16 @@ public class Match3CollapseTests : Match3Test
 		}
 		Host.Wait(3);
 		Assert.NotNull(Scene.lvlEndWnd);
+	}
+
+	[Fact]
+	public void TheBombLeavesNoBrickBehind()
+	{
+		Open(1, 1);
+		Tap(4, 2);
+		Host.Wait(1);
+		Assert.True(Settle());
+		Assert.Single(Regex.Matches(Host.Show(), "Match3Cell22/Brick"));
 	}
 
 	[Fact]

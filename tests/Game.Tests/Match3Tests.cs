@@ -172,6 +172,26 @@ public class Match3Tests : Match3Test
 	}
 
 	[Fact]
+	public void EachTimeOutKeepsTheWaterBar()
+	{
+		Open(0, 2);
+		GameRoot.Profiles.Current.IsTimeMode = true;
+		Reopen();
+		for (int i = 0; i < 2; i++)
+		{
+			Host.Click(512, 120);
+			F.FinishTimes = 2;
+			Scene.mUpPanel.mEndTimePulse = 0;
+			Host.Wait(1);
+			Assert.True(Scene.mUpPanel.water.IsColorChanged);
+			Host.Wait(1.5f);
+			Assert.Contains("UpPanel/water_sprite (1003, 605) 13x126", Host.Show());
+			Press("OkButton");
+			Host.Wait(2);
+		}
+	}
+
+	[Fact]
 	public void OwnedChargedArtefactsFire()
 	{
 		Open(0, 2);

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -82,6 +83,21 @@ public class SoundTests : GameTest
 		Assert.Equal(0f, noise.volume);
 		GameRoot.Profiles.CurrentMusicVolue = 0.3f;
 		Assert.Equal(0.3f, noise.volume, 3);
+	}
+
+	[Fact]
+	public void AWalkPlaysItsStepSoundOneCopyAtATime()
+	{
+		StringWriter log = new StringWriter();
+		TextWriter stdout = Console.Out;
+		Console.SetOut(log);
+		Press("PlayNewGameButton");
+		Press("NoButton");
+		Host.Wait(3);
+		Console.SetOut(stdout);
+		Assert.NotNull(GameObject.Find("Map"));
+		// The walk lasts about 1.5 s, the step sound 0.5 s: three steps one after another.
+		Assert.Equal(3, Regex.Matches(log.ToString(), "sound: character_move").Count);
 	}
 
 	[Fact]

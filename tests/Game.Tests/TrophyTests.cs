@@ -31,7 +31,7 @@ public class TrophyTests : GameTest
 		Host.Wait(2);
 		Host.Click(512, 120);
 		Host.Wait(2);
-		Assert.Contains("\"Trophy: find all the objects of a scene.\"", Host.Show());
+		Assert.Contains("\"Trophy: finish a hidden-object scene without a hint.\"", Host.Show());
 		Host.Click(512, 170);
 		Host.Wait(2);
 		Assert.Null(GameObject.Find("TrophyDescription"));

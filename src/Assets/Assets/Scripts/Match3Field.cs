@@ -1162,6 +1162,7 @@ public class Match3Field
 			if(type == "Bomb") {
 				Match3Cell cell = Cell(cx, cy);
 				cell.BrickType = BombType;
+				cell.Brick.DestroyImmediate();
 				cell.Brick = Sprite.Create(cell.gameObject, ElementsSet, "Bomb");
 				cell.Brick.Depth = GameRoot.BrickLeyer;
 				cell.Brick.Position = CellScreenCoord(cx, cy, GameRoot.BrickLeyer);
