@@ -9,16 +9,14 @@ public static class Tools
 {
 	public static class Randomize
 	{
-		private static System.Random mRandom = new System.Random();
-
 		public static int Int(int min, int max)
 		{
-			return mRandom.Next(min, max + 1);
+			return UnityEngine.Random.Range(min, max + 1);
 		}
 
 		public static float Float(float min, float max)
 		{
-			return min + (float)mRandom.NextDouble() * (max - min);
+			return UnityEngine.Random.Range(min, max);
 		}
 	}
 
