@@ -468,6 +468,7 @@ public class Match3Path : MonoBehaviour
 
         List<Match3Cell> cells = new List<Match3Cell>();
         this.CurrentNode.GetCellsList(ref cells);
+        count = cells.Count;
 
         // начальная клетка
 
@@ -483,19 +484,21 @@ public class Match3Path : MonoBehaviour
         if (deltaSigned.x > 0)
         {
             // указываем вправо
+            cells[0].BackImage.Angles = new Vector3(0, 0, -90);
         }
         else if (deltaSigned.x < 0)
         {
             // указываем влево
+            cells[0].BackImage.Angles = new Vector3(0, 0, 90);
         }
         else if (deltaSigned.y > 0)
         {
-            // указываем вверх
+            // указываем вниз
+            cells[0].BackImage.Angles = new Vector3(0, 0, 180);
         }
         else if (deltaSigned.y < 0)
         {
-            // указываем вниз
-            cells[0].BackImage.Angles = new Vector3(0, 0, 270);
+            // указываем вверх
         }
 
         // финальная клетка
@@ -512,18 +515,21 @@ public class Match3Path : MonoBehaviour
         if (deltaSigned.x > 0)
         {
             // указываем вправо
+            cells[count - 1].BackImage.Angles = new Vector3(0, 0, 90);
         }
         else if (deltaSigned.x < 0)
         {
             // указываем влево
+            cells[count - 1].BackImage.Angles = new Vector3(0, 0, -90);
         }
         else if (deltaSigned.y > 0)
         {
-            // указываем вверх
+            // указываем вниз
         }
         else if (deltaSigned.y < 0)
         {
-            // указываем вниз
+            // указываем вверх
+            cells[count - 1].BackImage.Angles = new Vector3(0, 0, 180);
         }
 
         // промежуточные клетки
@@ -544,16 +550,16 @@ public class Match3Path : MonoBehaviour
                 {
                     cells[loop].BackImage = Sprite.Create(cells[loop].gameObject, field.ElementsSet, "Way2");
                 }
-                deltaSigned = field.CellsSignedDelta(cells[loop - 1], cells[loop + 1]);
+                deltaSigned = field.CellsSignedDelta(cells[loop], cells[loop - 1]) + field.CellsSignedDelta(cells[loop], cells[loop + 1]);
 
                 if (deltaSigned.x > 0 && deltaSigned.y < 0)
                 {
-                    cells[loop].BackImage.Angles = new Vector3(0, 0,-90);
+                    cells[loop].BackImage.Angles = new Vector3(0, 0, 0);
                 }
 
                 if (deltaSigned.x > 0 && deltaSigned.y > 0)
                 {
-                    cells[loop].BackImage.Angles = new Vector3(0, 0, 180);
+                    cells[loop].BackImage.Angles = new Vector3(0, 0, -90);
                 }
 
                 if (deltaSigned.x < 0 && deltaSigned.y > 0)
@@ -563,7 +569,7 @@ public class Match3Path : MonoBehaviour
 
                 if (deltaSigned.x < 0 && deltaSigned.y < 0)
                 {
-                    cells[loop].BackImage.Angles = new Vector3(0, 0, 180);
+                    cells[loop].BackImage.Angles = new Vector3(0, 0, 90);
                 }
                
             }

@@ -97,6 +97,18 @@ public class Match3CollapseTests : Match3Test
 	}
 
 	[Fact]
+	public void TheBombAlsoBreaksItsDiagonalAndSecondNeighbours()
+	{
+		Open(1, 1);
+		Fill();
+		Tap(4, 2);
+		for (int i = 0; i < 60 && !F.Cell(3, 2).IsBrickNeedDestroy; i++)
+			Host.Frame();
+		Assert.True(F.Cell(3, 2).IsBrickNeedDestroy);
+		Assert.True(F.Cell(3, 3).IsBrickNeedDestroy && F.Cell(5, 1).IsBrickNeedDestroy && F.Cell(4, 4).IsBrickNeedDestroy);
+	}
+
+	[Fact]
 	public void AGroupIsThreeOrMoreTouchingBricksOfOneKind()
 	{
 		Open(1, 1);

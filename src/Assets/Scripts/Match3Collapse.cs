@@ -213,16 +213,17 @@ public class Match3Collapse : Match3Effects
                     m.GetCellsList(ref list);
                     if (mSelectedCells.Count > 0)
                     {
-                        Boolean empty = true;
+                        Boolean empty = mSelectedCells.Count == list.Count;
                         foreach (var cell in mSelectedCells)
-                            for (int i = 0; i < list.Count; i++)
-                                if (cell != list[i])
-                                    empty = false;
+                            if (!list.Contains(cell))
+                                empty = false;
                         if (!empty)
                         {
                             ClearSelected(true);
                             mSelectedCells.Clear();
                         }
+                        else
+                            list.Clear();
                     }
                     foreach (var cell in list)
                     {

@@ -637,6 +637,7 @@ public class Match3Effects: Match3Field
 			for (int x = 0; x < FieldWidth; x ++)
 			{
 				nowCell = this[index];
+				var cellIndex = index;
 				if(nowCell != null && nowCell.BackImage != null)
 				{
 					nowCell.BackImage.MainColor = new Color(1, 1, 1, 1);
@@ -651,7 +652,7 @@ public class Match3Effects: Match3Field
 								new Vector3(0, 0, 1), 
 								2.1f * x * y / ((FieldHeight-1) * (FieldWidth-1)),
 								ChangeType.StartToEnd
-							).OnFinish = ()=>{ if (index < FieldHeight * FieldWidth -1) {this [index].Enabled = false;}};
+							).OnFinish = ()=>{ if (cellIndex < FieldHeight * FieldWidth -1) {this [cellIndex].Enabled = false;}};
 							nowCell.Brick.ChangeColor(
 								new Color(1, 1, 1, 1), 
 								1.1f / ((FieldHeight-1) * (FieldWidth-1)) * y * x, 
@@ -680,6 +681,7 @@ public class Match3Effects: Match3Field
 			for (int x = 0; x < FieldWidth; x ++)
 			{
 				nowCell = this[index];
+				var cellIndex = index;
 				if(nowCell != null && nowCell.BackImage != null)
 				{
 					nowCell.BackImage.MainColor = new Color(1, 1, 1, 1);
@@ -698,7 +700,7 @@ public class Match3Effects: Match3Field
 								new Vector3(0, 0, 1), 
 								2.5f * x * y / ((FieldHeight-1) * (FieldWidth-1)), 
 								ChangeType.StartToEnd
-							).OnFinish = ()=>{ if (index < FieldWidth * FieldHeight -1) {this [index].Enabled = false;}};
+							).OnFinish = ()=>{ if (cellIndex < FieldWidth * FieldHeight -1) {this [cellIndex].Enabled = false;}};
 							nowCell.Brick.ChangeColor(
 								new Color(1, 1, 1, 1), 
 								1.1f / ((FieldHeight-1) * (FieldWidth-1)) * y * x, 
@@ -766,12 +768,13 @@ public class Match3Effects: Match3Field
 					);
 					if(this[i].BackImage != null)
 					{
+						var cellIndex = i;
 						this[i].BackImage.ChangeScale(
 							new Vector3(Match3Field.ScaleX, Match3Field.ScaleY, 1), 
 							new Vector3(0, 0, 1), 
 							1.5f * offset[i] / (FieldHeight * FieldWidth), 
 							ChangeType.StartToEnd
-						).OnFinish = ()=>{this[i].Enabled = false;};
+						).OnFinish = ()=>{this[cellIndex].Enabled = false;};
 					}
 				}
 				else
@@ -815,6 +818,7 @@ public class Match3Effects: Match3Field
 			for (int x = 0; x < FieldWidth; x ++)
 			{
 				nowCell = this[index];
+				var cellIndex = index;
 				if(nowCell != null && nowCell.BackImage != null)
 				{
 					if(!nowCell.IsBorder)
@@ -839,7 +843,7 @@ public class Match3Effects: Match3Field
 							new Vector3(0, 0, 1), 
 							2.6f - Mathf.Sin(x  * Mathf.PI / FieldWidth) * Mathf.Sin(y * Mathf.PI / FieldHeight) * 2.5f, 
 							ChangeType.StartToEnd
-						).OnFinish = ()=>{ if (index < FieldHeight * FieldWidth -1) {this [index].Enabled = false;}};
+						).OnFinish = ()=>{ if (cellIndex < FieldHeight * FieldWidth -1) {this [cellIndex].Enabled = false;}};
 						nowCell.BackImage.ChangeAngles(
 							new Vector3(0, 0, 0), 
 							new Vector3(0, 0, 180), 
@@ -1030,7 +1034,7 @@ public class Match3Effects: Match3Field
 				}
 			}
 			
-			for(int i = 4; i < FieldWidth - 2; i++)
+			for(int i = 4; i < nearestCell.Length; i++)
 			{
 				if(nearestCell.Length >= FieldWidth - 3)
 				{

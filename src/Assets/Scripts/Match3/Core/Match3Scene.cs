@@ -178,9 +178,9 @@ public class Match3Scene : DynamicScene
 				timeJump += Time.deltaTime;
 				if (timeJump >= 2f)
 				{
-					for (int x = 0; x < Field.FieldWidth - 1; x++)
+					for (int x = 0; x < Field.FieldWidth; x++)
 					{
-						for (int y = 0; y < Field.FieldHeight - 1; y++)
+						for (int y = 0; y < Field.FieldHeight; y++)
 						{
 							Match3Cell cell = Field.Cell(x, y);
 							if (cell.IsLocked && !cell.MouseOver()) { JumpBrick(cell); }
@@ -197,9 +197,9 @@ public class Match3Scene : DynamicScene
 			timeJump3 += Time.deltaTime;
 			if (timeJump3 >= 2f)
 			{
-				for (int x = 0; x < Field.FieldWidth - 1; x++)
+				for (int x = 0; x < Field.FieldWidth; x++)
 				{
-					for (int y = 0; y < Field.FieldHeight - 1; y++)
+					for (int y = 0; y < Field.FieldHeight; y++)
 					{
 						Match3Cell cell = Field.Cell(x, y);
 						if (cell.IsLocked && !cell.MouseOver()) { JumpBrick(cell); }
@@ -271,6 +271,7 @@ public class Match3Scene : DynamicScene
                     {
                     	for (int i = 0; i < 5; i++)
                     	{
+                    		if (m3Array[i] == null) { continue; }
                     		var Particle = ParticlesEmitter.Create(gameObject, "destroy");
                     		if (Particle != null) { Particle.transform.position = mField.CellScreenCoord(m3Array[i].FieldX, m3Array[i].FieldY, GameRoot.ParticleLeyer); }
                     		if (!IsM3End) { m3Array[i].DestroyBrick(); }
@@ -397,9 +398,9 @@ public class Match3Scene : DynamicScene
 		if (sprLocked != null) { sprLocked.DestroyImmediate();}
 
 		if (GameRoot.Profiles.Current.IsTimeMode) { mUpPanel.IsTimeEnd = true; }
-		for (int x = 0; x < Field.FieldWidth - 1; x++)
+		for (int x = 0; x < Field.FieldWidth; x++)
 		{
-			for (int y = 0; y < Field.FieldHeight - 1; y++)
+			for (int y = 0; y < Field.FieldHeight; y++)
 			{
 				Match3Cell cell = Field.Cell(x, y);
 				if (cell != null)

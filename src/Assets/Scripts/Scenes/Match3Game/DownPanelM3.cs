@@ -94,6 +94,8 @@ public class DownPanelM3 : Window
 			win.GetButton("ShopButton").OnPress += win.ShopPress;
 			win.GetButton("ShopButton").OnPress += () =>
 			{
+				if (GameRoot.Dialogs.DialogRun)
+					return;
 				(callScene as Match3Scene).mUpPanel.Position = new Vector3((callScene as Match3Scene).mUpPanel.Position.x,
 				    (callScene as Match3Scene).mUpPanel.Position.y + 500,
 				    (callScene as Match3Scene).mUpPanel.Position.z);
@@ -315,8 +317,8 @@ public class DownPanelM3 : Window
 				}
 				GetSprite("Choke" + (j + 1).ToString()).Visible = false;
 				GetButton("Artefact" + (j + 1).ToString() + "Button").Active = true;
-				GameRoot.Profiles.AddedArtefact.Clear();
 			}
+			GameRoot.Profiles.AddedArtefact.Clear();
 		}
 		
 		if (GameRoot.Profiles.Current.FirstArtefact == 0 && Enabled == true)
