@@ -117,7 +117,14 @@ public class HiddenScene : DynamicScene
 		GameRoot.SoundSystem.PlaySound("hocollect");
 		FindCount++;
 		
-		if(mTasksPages[0].Count==0)
+		if(mTasksPages[0].Count==0 && mTasksPages.Count>1)
+		{
+			mTasksPages.RemoveAt(0);
+			mDownPanel.ClearTeskNames();
+			foreach(Task task in mTasksPages[0].Values)
+				mDownPanel.AddTask(task.ID, task.TextID);
+		}
+		else if(mTasksPages[0].Count==0)
 		{
 			GameRoot.SoundSystem.StopMusic(0);
 			GameRoot.SoundSystem.PlaySound("levelend");

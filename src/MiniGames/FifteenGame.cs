@@ -256,10 +256,15 @@ public class FifteenGame : MinigameAbstract
             GameRoot.Profiles.Current.MiniGameHelpMode++;
             GameRoot.Profiles.Save();
 			dlg = GameRoot.Dialogs.Create(131, -1);
-			if (dlg != null) dlg.Show(this);
-			dlg.OnHide += delegate{
-				showWinWnd(0.5f);
-			};
+			if (dlg != null)
+			{
+				dlg.Show(this);
+				dlg.OnHide += delegate{
+					showWinWnd(0.5f);
+				};
+			}
+			else
+				showWinWnd(2);
 		}
 		else
 		{

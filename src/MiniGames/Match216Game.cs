@@ -111,7 +111,7 @@ public class Match216Game : MinigameAbstract
             else
             {
                 mSelected1.Picture.ChangeFrame(mSelected1.Picture.FramesCount-1,0, mSelected1.Picture.FPS, ChangeType.StartToEnd);
-                mSelected2.Picture.ChangeFrame(mSelected1.Picture.FramesCount-1, 0, mSelected1.Picture.FPS, ChangeType.StartToEnd);
+                mSelected2.Picture.ChangeFrame(mSelected2.Picture.FramesCount-1, 0, mSelected2.Picture.FPS, ChangeType.StartToEnd);
             GameRoot.SoundSystem.PlaySound("m2_close");
             }
 
@@ -164,10 +164,15 @@ public class Match216Game : MinigameAbstract
             GameRoot.Profiles.Current.MiniGameHelpMode++;
             GameRoot.Profiles.Save();
 			dlg = GameRoot.Dialogs.Create(131, -1);
-			if (dlg != null) dlg.Show(this);
-			dlg.OnHide += delegate{
-				showWinWnd(0.5f);
-			};
+			if (dlg != null)
+			{
+				dlg.Show(this);
+				dlg.OnHide += delegate{
+					showWinWnd(0.5f);
+				};
+			}
+			else
+				showWinWnd(2);
 		}
 		else
 		{

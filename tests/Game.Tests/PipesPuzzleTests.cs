@@ -38,6 +38,20 @@ public class PipesPuzzleTests : MinigameTest
 		Assert.Equal(270, corner.Angles.z, 2);
 	}
 
+	[Fact]
+	public void PipesUprightStraightTurnedToThreeQuartersStaysUpright()
+	{
+		PipesMiniGame game = Open<PipesMiniGame>(1, 2, "Pipes1");
+		foreach (MinigameObject t in Pieces(game))
+			t.Angles = t.TrueAngles;
+		MinigameObject upright = Pieces(game)[4];
+		Assert.Equal(2, upright.Type);
+		upright.Angles = new Vector3(0, 0, 0);
+		ClickOn(upright);
+		Assert.Equal(90, upright.Angles.z % 180, 2);
+		Assert.True(game.IsWin);
+	}
+
 	// 2 s in the pieces are shuffled (turned over up to 1.5 s): each is fixed at home or loose outside its place.
 	[Fact]
 	public void PuzzleShufflesDragFixesUprightPieceRightButtonTurns()

@@ -76,8 +76,7 @@ public class MinigameObject : ChangeListener
 			wasJoint = gameObject.transform.parent;
 			gameObject.transform.parent = object_.transform;
 		}
-		
-		if(wasJoint != null)
+		else if(wasJoint != null)
 		{
 			gameObject.transform.parent = wasJoint;
 		}

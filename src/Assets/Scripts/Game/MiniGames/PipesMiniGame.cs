@@ -218,7 +218,7 @@ public class PipesMiniGame : MinigameAbstract
 				{
 					Vector3 temp = mSelected.Angles;
 					
-					temp.z -= 270f;
+					temp.z -= 180f;
 					mSelected.Angles = temp;
 					mSelected.TrueAngles = mSelected.Angles;
 				}
@@ -374,6 +374,8 @@ public class PipesMiniGame : MinigameAbstract
 					showWinWnd(0.5f);
 				};
 			}
+			else
+				showWinWnd(1f);
 		}
 		else
 		{

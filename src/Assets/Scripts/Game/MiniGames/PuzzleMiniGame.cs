@@ -116,7 +116,7 @@ public class PuzzleMiniGame : MinigameAbstract
 				if(mConnected.Position.x >= 980f)
 				  mConnected.Position = new Vector3(980f,mConnected.Position.y,mConnected.Position.z);
 			}
-			if(mConnected != null && Mathf.Abs(mConnected.Position.magnitude - Input.mousePosition.magnitude)>200f)
+			if(mConnected != null && Vector3.Distance(mConnected.Position, mousePosition)>200f)
 				mConnected = null;
 		}
 
@@ -224,6 +224,8 @@ public class PuzzleMiniGame : MinigameAbstract
 					showWinWnd(0.5f);
 				};
 			}
+			else
+				showWinWnd(2f);
 		}
 		else
 		{

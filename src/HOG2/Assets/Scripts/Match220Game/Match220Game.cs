@@ -126,7 +126,7 @@ public class Match220Game : MinigameAbstract
             else
             {
                 mSelected1.Picture.ChangeFrame(mSelected1.Picture.FramesCount - 1,0, mSelected1.Picture.FPS, ChangeType.StartToEnd);
-                mSelected2.Picture.ChangeFrame(mSelected1.Picture.FramesCount - 1,0, mSelected1.Picture.FPS, ChangeType.StartToEnd);
+                mSelected2.Picture.ChangeFrame(mSelected2.Picture.FramesCount - 1,0, mSelected2.Picture.FPS, ChangeType.StartToEnd);
                 GameRoot.SoundSystem.PlaySound("m2_close");
             }
             mSelected1 = null;
@@ -191,10 +191,14 @@ public class Match220Game : MinigameAbstract
             GameRoot.Profiles.Save();
             dlg = GameRoot.Dialogs.Create(131);
             if (dlg != null)
+            {
                 dlg.Show(this);
-            dlg.OnHide += delegate(){
-                showWinWnd(0.5f);
-            };
+                dlg.OnHide += delegate(){
+                    showWinWnd(0.5f);
+                };
+            }
+            else
+                showWinWnd(2);
             
         }
         else
