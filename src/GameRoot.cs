@@ -72,8 +72,9 @@ public class GameRoot : MonoBehaviour
 		if (pause && mPause == null)
 		{
 			mPausedStates.Clear();
-			foreach (ChangeListener cl in mScene.GetComponentsInChildren<ChangeListener>())
-				mPausedStates.Add(new KeyValuePair<ChangeListener, bool>(cl, cl.Enabled));
+			if (mScene != null)
+				foreach (ChangeListener cl in mScene.GetComponentsInChildren<ChangeListener>())
+					mPausedStates.Add(new KeyValuePair<ChangeListener, bool>(cl, cl.Enabled));
 			mPause = PauseWindow.Create(mScene, DynamicScene.CrossSceneEffect.Dark);
 		}
 		else if (!pause && mPause != null)

@@ -470,7 +470,7 @@ public class DynamicScene : ChangeListener
 		GameObject newScene=new GameObject(sceneName);
 		DynamicScene script=newScene.AddComponent<DynamicScene>();
 		string file=System.IO.Path.Combine(sceneName,"scene");
-		if(!script.Initialize(callScene, null, file, CrossSceneEffect.None, true))
+		if(!script.Initialize(callScene, null, file, effect, true))
 		{
 			UnityEngine.Object.DestroyImmediate(newScene, true);
 			return null;
@@ -489,7 +489,7 @@ public class DynamicScene : ChangeListener
 		System.Reflection.MethodInfo mi=cTo.GetMethod("Create");
 		object[] args=new object[2];
 		args[0]=callScene;
-		args[1]=string.Empty;
+		args[1]=effect;
 		object obj=mi.Invoke(null, args);
 		return (DynamicScene)obj;
 	}

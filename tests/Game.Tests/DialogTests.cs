@@ -112,6 +112,29 @@ public class DialogTests : GameTest
 	}
 
 	[Fact]
+	public void APhraseOfBothCharactersShowsItsTextBetweenThem()
+	{
+		Map(string.Empty);
+		Dialog dlg = GameRoot.Dialogs.Create(3);
+		dlg.Phrase.CharID = 0;
+		dlg.Show();
+		Host.Wait(0.5f);
+		Assert.Contains(GameRoot.Texts.GetString(1008), ScreenText());
+		Assert.Contains("Char0_sprite (140, 200)", Host.Show());
+		Assert.Contains("Char2_sprite (884, 200)", Host.Show());
+		Next();
+		Next();
+		Assert.False(GameRoot.Dialogs.DialogRun);
+		dlg = GameRoot.Dialogs.Create(4);
+		dlg.Phrase.CharID = 0;
+		dlg.Show(Find<MapScene>());
+		Host.Wait(0.5f);
+		Assert.Contains(GameRoot.Texts.GetString(1010), ScreenText());
+		Assert.Contains("Char0_sprite", Host.Show());
+		Assert.Contains("Char3_sprite", Host.Show());
+	}
+
+	[Fact]
 	public void UnknownDialogIsNull()
 	{
 		Map("ShowDialog_999");

@@ -70,6 +70,7 @@ public class Dialog : MonoBehaviour
         }
         set
         {
+            DynamicScene oldScene = mCallScene;
             if (mCallScene != null)
             {
                 mCallScene.LightOn();
@@ -79,7 +80,7 @@ public class Dialog : MonoBehaviour
             mCallScene = value;
             if (mCallScene != null)
             {
-                if (mCallScene.ColorKey == null && mCallScene != value)
+                if (mCallScene.ColorKey == null && oldScene != value)
                 {
                     mCallScene.LightOff();
                     mCallScene.UpdateChanger();
@@ -126,7 +127,7 @@ public class Dialog : MonoBehaviour
 				GameRoot.Dialogs.ShowWindow(gameObject, Phrase, DialogWindowMode.CharOnLeft);
 			}
 		}
-		else if (Phrase.ToCharID>=0)
+		if (Phrase.ToCharID>=0)
 		{
 			GameRoot.Dialogs.ShowCharacter(Phrase.ToCharID, Phrase.ToCharPosition);
 			if (Phrase.CharID >= 0)
@@ -138,7 +139,7 @@ public class Dialog : MonoBehaviour
 				GameRoot.Dialogs.ShowWindow(gameObject, Phrase, DialogWindowMode.CharOnRight);
 			}
 		}
-		else
+		else if (Phrase.CharID < 0)
 		{
 			if (Phrase.Scales.x >= 0.1f && Phrase.Scales.y >= 0.1f)
 			{
@@ -182,7 +183,7 @@ public class Dialog : MonoBehaviour
 				GameRoot.Dialogs.ShowWindow(gameObject, Phrase, DialogWindowMode.CharOnLeft);
 			}
 		}
-		else if (Phrase.ToCharID >= 0)
+		if (Phrase.ToCharID >= 0)
 		{
 			GameRoot.Dialogs.ShowCharacter(Phrase.ToCharID, Phrase.ToCharPosition);
 			if (Phrase.CharID >= 0)
@@ -194,7 +195,7 @@ public class Dialog : MonoBehaviour
 				GameRoot.Dialogs.ShowWindow(gameObject, Phrase, DialogWindowMode.CharOnRight);
 			}
 		}
-		else
+		else if (Phrase.CharID < 0)
 		{
 			if (Phrase.Scales.x >= 0.1f || Phrase.Scales.y >= 0.1f)
 			{

@@ -159,7 +159,7 @@ GameRoot.Texts.GetString( 50091 ) + "|" + GameRoot.Texts.GetString( 50092 );
 				creditsTextsList[i].ChangePosition( endPos, 1, ChangeType.StartToEnd );
 			}
 		}
-		if( creditsTextsList[0].transform.position.y == 30 * creditsTextsList.Count + 700 )
+		if( Mathf.Round( creditsTextsList[0].transform.position.y ) == 30 * creditsTextsList.Count + 700 )
 		{
 			for( int i = 1; i <= 6; i++ )
 			{
@@ -170,7 +170,7 @@ GameRoot.Texts.GetString( 50091 ) + "|" + GameRoot.Texts.GetString( 50092 );
 			GetSprite( "PanelBack" ).ChangeColor( new Color( 0, 0, 0, 1 ), 6.0f, ChangeType.StartToEnd );
 			GetButton( "BackButton" ).ChangeColor( new Color( 0, 0, 0, 1 ), 6.0f, ChangeType.StartToEnd );
 		}
-		if( creditsTextsList[0].transform.position.y == 30 * creditsTextsList.Count + 900 )
+		if( creditsTextsList[0].transform.position.y >= 30 * creditsTextsList.Count + 900 )
 		{
 			DestroyImmediate();
 		}

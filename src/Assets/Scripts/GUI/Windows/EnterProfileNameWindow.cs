@@ -80,7 +80,7 @@ public class EnterProfileNameWindow : Window
 		epnw.mTextObject.Depth = -1.0f;
 		epnw.GetButton("OkButton").OnPress = epnw.OnOkPress;
 		epnw.GetButton("OkButton").OnKeyENTER += epnw.OnOkPress;		
-		epnw.GetButton("OkButton").TextColorTrue = new Color(255.0f, 0.9019608f, 0.0f, 1.0f);
+		epnw.GetButton("OkButton").TextColorTrue = new Color(1.0f, 0.9019608f, 0.0f, 1.0f);
 		GameRoot.SoundSystem.PlaySound("showwindow");
 		epnw.ActionProcessing(string.Empty);		
 		epnw.Show(0.2f);

@@ -9,6 +9,7 @@ public class Shop : Window
 	private UpPanel mUpPanel;
 	private Dialog dlg;
 	private Dialog dlg2;
+	private TimeBomb mBackDelay;
 	public static bool FromChapter = false;
 
 	public static int[] mPrices = new int[] { 5000, 25000, 50000, 75000, 100000 };
@@ -74,7 +75,8 @@ public class Shop : Window
 			shopScene.GetButton( "BuyButton" + i ).Visible = false;
 		}
 		shopScene.GetButton( "BackButton" ).Enabled = false;
-		TimeBomb.Create( GameRoot.Instance.gameObject, 1.0f ).OnTime += delegate()
+		shopScene.mBackDelay = TimeBomb.Create( GameRoot.Instance.gameObject, 1.0f );
+		shopScene.mBackDelay.OnTime += delegate()
 		{		
 			shopScene.GetButton( "BackButton" ).Enabled = true;
 		};
@@ -310,7 +312,7 @@ public class Shop : Window
 	#region Unity Events
 	void Update()
 	{
-		if( dlg != null || dlg2 != null )
+		if( dlg != null || dlg2 != null || mBackDelay != null )
 		{
 			GetButton( "BackButton" ).Enabled = false;
 		}

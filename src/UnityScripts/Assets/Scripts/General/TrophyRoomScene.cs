@@ -26,7 +26,7 @@ public class TrophyRoom : Window
 		TrophyRoom trophyRoom = newObject.AddComponent<TrophyRoom>();
 
 		if( !trophyRoom.Initialize( 
-			parent, null, "Trophy Room/scene", DynamicScene.CrossSceneEffect.None, true ) )
+			parent, null, "Trophy Room/scene", effect, true ) )
 		{
 			Logger.Message( "Error create hidden scene Trophy Room" );
 			GameObject.DestroyImmediate( newObject );

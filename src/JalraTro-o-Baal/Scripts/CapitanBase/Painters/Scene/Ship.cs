@@ -151,6 +151,7 @@ public class Ship : Window
 					shipScene.shipCollect[14] = Sprite.Create(shipScene.gameObject, "Ship", "Ship15");
 					shipScene.shipCollect[GameRoot.Profiles.Current.ShipProgress -2] = Sprite.Create(shipScene.gameObject, "Ship", "Ship" + (GameRoot.Profiles.Current.ShipProgress - 1).ToString());
 					shipScene.shipCollect[GameRoot.Profiles.Current.ShipProgress -1] = Sprite.Create(shipScene.gameObject, "Ship", "Ship" + GameRoot.Profiles.Current.ShipProgress.ToString());
+					shipScene.shipCollect[GameRoot.Profiles.Current.ShipProgress -1].MainColor = new Color(1f,1f,1f,0f);
 				}
 				if(GameRoot.Profiles.Current.ShipProgress == 33){
 					for(int i = 0; i<2; i++){
@@ -225,10 +226,14 @@ public class Ship : Window
 						shipScene.mUpPanel.GetButton ("MenuButton").Enabled = true;
 					};
 					shipScene.shipCollect[0].Depth = -2;
+					if (shipScene.dlg != null) {
 					shipScene.dlg.OnFinish += () =>
 					{
 						shipScene.showPartShip(GameRoot.Profiles.Current.ShipProgress);
 					};
+					}
+					else
+						shipScene.showPartShip(GameRoot.Profiles.Current.ShipProgress);
 
 				}
 				else{
