@@ -125,8 +125,8 @@ public class NewProfileWindow : Window
         nw.mTextObject.Depth = nw.MaxDepth;
         nw.GetButton("OkButton").OnPress += nw.OkPress;
         nw.GetButton("OkButton").OnKeyENTER += nw.OkPress;
-        nw.GetButton("OkButton").TextColorTrue = new Color(255, 230f / 255, 0 / 255, 1);
-        nw.GetButton("CancelButton").TextColorTrue = new Color(255, 230f / 255, 0 / 255, 1);
+        nw.GetButton("OkButton").TextColorTrue = new Color(255f / 255, 230f / 255, 0 / 255, 1);
+        nw.GetButton("CancelButton").TextColorTrue = new Color(255f / 255, 230f / 255, 0 / 255, 1);
         nw.GetButton("CancelButton").OnPress += nw.OnCancelPress;
 
         GameRoot.SoundSystem.PlaySound("showwindow");
