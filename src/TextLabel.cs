@@ -56,6 +56,7 @@ public class TextLabel : ChangeListener
                 {
                     mLineObject.renderer.enabled = false;
                     mLineObject.transform.parent = null;
+                    Destroy(mLineObject.gameObject);
                     mLineObject = null;
                 }
             }

@@ -54,8 +54,8 @@ public class TextManager
 	public GameObject TextObject(string fontName, string colorName)
 	{
 		GameObject obj = new GameObject();
-		obj.AddComponent<TextMesh>();
 		MeshRenderer render = obj.AddComponent<MeshRenderer>();
+		obj.AddComponent<TextMesh>();
 		render.material = new Material(Shader.Find("Sprites/Normal"));
 		Color color;
 		if (!mStyles.TryGetValue(colorName, out color))

@@ -22,7 +22,7 @@ public class Cubic
 
         mLength = 0.0f;
 
-        for (int step = 1; step <= Granularity; step++)
+        for (int step = 0; step < Granularity; step++)
         {
             float t = step / Granularity;
             mLength += Vector3.Magnitude(Eval(t + (1f / Granularity)) - Eval(t));
@@ -207,12 +207,12 @@ public class NaturalCubicSpline
 
         Vector3 s1 = theInput[n];
         Vector3 A1 = delta[n];
-        Vector3 B1 = new Vector3(3f * (theInput[n + 1].x - theInput[n].x) - 2 * delta[n].x - delta[n + 1].x,
-                                3f * (theInput[n + 1].y - theInput[n].y) - 2 * delta[n].y - delta[n + 1].y,
-                                3f * (theInput[n + 1].z - theInput[n].z) - 2 * delta[n].z - delta[n + 1].z);
-        Vector3 C1 = new Vector3(2f * (theInput[n].x - theInput[n + 1].x) + delta[n].x + delta[n + 1].x,
-                                2f * (theInput[n].y - theInput[n + 1].y) + delta[n].y + delta[n + 1].y,
-                                2f * (theInput[n].z - theInput[n + 1].z) + delta[n].z + delta[n + 1].z);
+        Vector3 B1 = new Vector3(3f * (theInput[0].x - theInput[n].x) - 2 * delta[n].x - delta[0].x,
+                                3f * (theInput[0].y - theInput[n].y) - 2 * delta[n].y - delta[0].y,
+                                3f * (theInput[0].z - theInput[n].z) - 2 * delta[n].z - delta[0].z);
+        Vector3 C1 = new Vector3(2f * (theInput[n].x - theInput[0].x) + delta[n].x + delta[0].x,
+                                2f * (theInput[n].y - theInput[0].y) + delta[n].y + delta[0].y,
+                                2f * (theInput[n].z - theInput[0].z) + delta[n].z + delta[0].z);
 
         this.mCubics.Add(new Cubic(s1, A1, B1, C1));
     }
@@ -230,8 +230,8 @@ public class NaturalCubicSpline
 
     public Vector3 Tangent(float time)
     {
-        int offset = (int)((this.mCubics.Count - 1) * time);
-        return this.mCubics[offset].Tangent(time - (1f / this.mCubics.Count));
+        int offset = Mathf.Min((int)(this.mCubics.Count * time), this.mCubics.Count - 1);
+        return this.mCubics[offset].Tangent(this.mCubics.Count * time - offset);
     }
 
     public float Length(int cubic)

@@ -78,7 +78,7 @@ public class Region
         if (this.mCicled) {
             if (this.Points.Count >= 2)
             {
-                this.mPoints.Insert(mPoints.Count - 2, point);
+                this.mPoints.Insert(mPoints.Count - 1, point);
                 return;
             }
             else

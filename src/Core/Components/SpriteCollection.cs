@@ -78,7 +78,7 @@ public class SpritePreset : IDisposable
             ColCount = Tools.GetAttributeInt(node, "ColCount");
             RowCount = Tools.GetAttributeInt(node, "RowCount");
             FramesCount = Tools.GetAttributeInt(node, "FramesCount");
-            FPS = Tools.GetAttributeInt(node, "FPS");
+            FPS = Tools.GetAttributeFloat(node, "FPS", -1);
 
             RandomPlayPeriod = Tools.GetAttributeFloat(node, "RandomPlayPeriod");
 
@@ -248,6 +248,7 @@ public static class SpritesCollection
         catch (Exception exc)
         {
             Logger.Message("LoadSectionFromFile - LoadSection", exc.Message);
+            return false;
         }
 
         return true;

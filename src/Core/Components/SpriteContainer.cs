@@ -110,7 +110,6 @@ public class SpriteContainer : ChangeListener
         for (int j = 0; j < mSprites.Count; j++)
             if (mSprites[j].Key == spriteName)
             {
-                Visible = false;
                 mSprites[j].Value.Visible = visible;
                 break;
             }

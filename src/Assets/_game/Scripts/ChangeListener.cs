@@ -41,8 +41,11 @@ public class ChangeKey
 	public ChangeKey(ref List<Vector3> points, float wait, float time, ChangeType type)
     {
         mWait = wait;
+        mType = type;
 		if (time < 0.00001f) time = 0.00001f;
 		Curve = new NaturalCubicSpline(ref points, false);
+		Start = points[0];
+		End = points[points.Count - 1];
 
 		mUpdateInterval = 1.0f / (time / Curve.CubicCount);
         mCurrentTime = 0.0f;
@@ -144,9 +147,10 @@ public class ChangeKey
 			mCurrentCubic++;
 			if (mCurrentCubic >= Curve.CubicCount)
 			{
-				if (mType == ChangeType.StartToEnd)
+				if (mType != ChangeType.StartToEndCicled)
 				{
 					IsFinished = true;
+					CurrentValue = End;
 					return;
 				}
 				if (mType == ChangeType.StartToEndCicled)
@@ -164,6 +168,7 @@ public class ChangeKey
         if (mWait > 0.0f)
         {
             mWait -= Time.deltaTime;
+            CurrentValue = Start;
             return;
         }
 

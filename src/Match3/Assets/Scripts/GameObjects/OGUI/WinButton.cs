@@ -220,7 +220,7 @@ public class WinButton : ChangeListener
                 mMouseEnter = true;
             }
 
-            if (mHintVisible)
+            if (mHintVisible && (mMouseOverTime <= 3f))
             {
                 mHintVisible = false;
                 mHint.ChangeColor(new Color(1f, 1f, 1f, 0f), 0.2f, ChangeType.StartToEnd);
@@ -349,16 +349,19 @@ public class WinButton : ChangeListener
         IsCheck = Tools.GetAttributeBool(node, "IsCheck");
 
         if (Tools.GetAttributeEnabled(node, "TextHiColor"))
-            TextHiColor = Tools.GetAttributeColor(node, "TextHiColor");
+            TextHiColorOver = Tools.GetAttributeColor(node, "TextHiColor");
         else
             TextHiColorOver = Tools.GetAttributeColorRGBA(node, "TextHiColorRGBA");
 
         if (IsCheck)
         {
             mCheckedSprite = Sprite.Create(gameObject, mScene.name, Tools.GetAttributeString(node, "CheckSprite"));
-            DepthInc();
-            mCheckedSprite.Depth = MaxDepth;
-            mCheckedSprite.Visible = false;
+            if (mCheckedSprite != null)
+            {
+                DepthInc();
+                mCheckedSprite.Depth = MaxDepth;
+                mCheckedSprite.Visible = false;
+            }
         }
 
         int TextID = Tools.GetAttributeInt(node, "TextID");
