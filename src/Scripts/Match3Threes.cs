@@ -49,9 +49,9 @@ public class Match3Threes : Match3Effects
     /// <returns></returns>
     public bool checkCombination()
     {
-        for (int loopY = 1; loopY < FieldHeight - 2; loopY++)
+        for (int loopY = 1; loopY < FieldHeight - 1; loopY++)
         {
-            for (int loopX = 1; loopX < FieldWidth - 2; loopX++)
+            for (int loopX = 1; loopX < FieldWidth - 1; loopX++)
             {
                 Match3Cell primary = BrickableNotLockedCell(loopX, loopY);
                 if (primary == null)
@@ -60,12 +60,13 @@ public class Match3Threes : Match3Effects
                 }
 
                 Match3Cell secondary1 = BrickableNotLockedCell(loopX + 1, loopY);
-                if (secondary1 == null)
+                Match3Cell secondary2 = BrickableNotLockedCell(loopX, loopY + 1);
+                if (secondary1 == null && secondary2 == null)
                 {
                     continue;
                 }
 
-                if (ThreeTestSwapCombination(primary, secondary1))
+                if ((secondary1 != null && ThreeTestSwapCombination(primary, secondary1)) || (secondary2 != null && ThreeTestSwapCombination(primary, secondary2)))
                 {
                     return true;
                 }
@@ -353,14 +354,15 @@ public class Match3Threes : Match3Effects
                 this.mMouseOverCell = cell;
                 this.mMouseOverCell.BrickPlayAnim(ChangeType.StartToEndCicled);
             }
-            else
+        }
+        else
+        {
+            if (this.mMouseOverCell != null)
             {
-                if (this.mMouseOverCell != null)
-                {
-                    this.mMouseOverCell.BrickStopAnim();
-                }
+                this.mMouseOverCell.BrickStopAnim();
+                this.mMouseOverCell = null;
             }
-        }        
+        }
 
         // Снимаем выделение на пойманном в паузу.
         if (this.SelectedPrimary != null && this.SelectedPrimary.IsCharacter && this.SelectedPrimary.IsSelected)
@@ -669,7 +671,7 @@ public class Match3Threes : Match3Effects
                         }
                         else
                         {
-                            this.SelectedPrimary.SwapBrick(ref this.SelectedPrimary);
+                            this.SelectedPrimary.SwapBrick(ref this.SelectedSecondary);
                             if (!Scene.IsM3End)
                             {
                                 this.SelectedPrimary.DestroyBrick();

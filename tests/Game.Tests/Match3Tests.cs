@@ -311,4 +311,62 @@ public class Match3Tests : Match3Test
 		Host.Wait(1);
 		Assert.Equal(4, GameRoot.Profiles.Current.Chapter);
 	}
+
+	[Fact]
+	public void ASwappedBrickBelongsToItsNewCell()
+	{
+		Open(0, 2);
+		FillSwap();
+		Set(1, 1, 3, 2, 1, 3, 3, 2, 3);
+		Tap(3, 1);
+		Tap(3, 2);
+		Host.Frames(2);
+		Assert.Same(F.Cell(3, 2).transform, F.Cell(3, 2).Brick.transform.parent);
+	}
+
+	// A drag from (3,2) onto the bomb at (3,3) lines up row 3; a frame later a brick has fallen into that line: the bomb still swaps and fires.
+	[Fact]
+	public void ADragOntoABombSwapsItAndFiresIt()
+	{
+		Open(0, 2);
+		Fill();
+		Set(3, 3, Match3Field.BombType, 4, 3, 4);
+		Vector3 from = F.CellScreenCoord(3, 2, 0), to = F.CellScreenCoord(3, 3, 0);
+		Host.Down(from.x + 1, from.y - 4);
+		Host.Move(to.x + 1, to.y - 4);
+		Set(5, 3, 1);
+		Host.Frame();
+		Assert.Equal(4, Type(3, 3));
+		Assert.Equal(Match3Field.BombType, Type(3, 2));
+		Assert.True(F.Cell(3, 2).IsBrickNeedDestroy);
+	}
+
+	// Only a vertical swap lines up here: (3,4) up into (3,3) makes the 4s of column 3 a line.
+	[Fact]
+	public void AVerticalMoveIsFoundAndTheFieldStays()
+	{
+		Open(0, 2);
+		Fill();
+		Set(3, 1, 4);
+		Match3Cell first, second;
+		Assert.True(F.ThreesFindVariantOnce(out first, out second) && F.ThreeTestSwapCombination(first, second));
+		Host.Wait(0.5f);
+		Assert.Equal(0, Match3Scene.ElementsCount);
+	}
+
+	[Fact]
+	public void ACoinPaysOnceHoweverOftenItIsClicked()
+	{
+		Open(0, 2);
+		FillSwap();
+		GameRoot.Profiles.Current.HelpMonet = true;
+		F.Cell(3, 3).IsMonetEmptyAddit = true;
+		F.Cell(3, 3).DestroyBrick();
+		Host.Wait(2);
+		int resources = Resources;
+		Tap(3, 3);
+		Tap(3, 3);
+		Host.Wait(3);
+		Assert.Contains(Resources - resources, new int[] { 100, 500 });
+	}
 }

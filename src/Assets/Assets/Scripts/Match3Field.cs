@@ -494,7 +494,9 @@ public class Match3Field
 					continue;
 				}
 				int type = cell.BrickType;
+				cell.BrickType = 0;
 				Match3Cell neibour = ThreesFindVariantOnce(cx, cy, type);
+				cell.BrickType = type;
 				if(neibour != null) {
 					first = cell;
 					second = neibour;
@@ -1232,31 +1234,31 @@ public class Match3Field
                             if (dlg != null)
                             {
                                 dlg.Show(Scene);
-                            }
-                            arrowSprite = Sprite.Create(dlg.gameObject, ElementsSet, "Arrow");
-                            arrowSprite.Depth = -6f;
+                                arrowSprite = Sprite.Create(dlg.gameObject, ElementsSet, "Arrow");
+                                arrowSprite.Depth = -6f;
 
-                            int cx = mAdditiveCells[i].FieldX - 6;
-                            int cy = mAdditiveCells[i].FieldY - 7;
-                            arrowSprite.Position = new Vector3(495 + cx * 32, 205 - cy * 32, 0);
-                            arrowSprite.Scale = new Vector3((float)Math.Sqrt((float)(cx * cx + cy * cy)) * 0.17067f * 0.3f, (float)Math.Sqrt((float)(cx * cx + cy * cy)) * 0.17067f, 0);
-                            Vector3 CircleRotation = new Vector3(-7, 0, 0);
-                            Vector3 RotationToBomb = new Vector3(cx, cy, 0);
-                            float scalar = CircleRotation.x * RotationToBomb.x + CircleRotation.y * RotationToBomb.y + CircleRotation.z * RotationToBomb.z;
-                            float lenghts = (float)Math.Sqrt((double)(CircleRotation.x * CircleRotation.x + CircleRotation.y * CircleRotation.y + CircleRotation.z * CircleRotation.z)) * (float)Math.Sqrt((double)(RotationToBomb.x * RotationToBomb.x + RotationToBomb.y * RotationToBomb.y + RotationToBomb.z * RotationToBomb.z));
-                            float angles = (float)Math.Acos(scalar / lenghts);
+                                int cx = mAdditiveCells[i].FieldX - 6;
+                                int cy = mAdditiveCells[i].FieldY - 7;
+                                arrowSprite.Position = new Vector3(495 + cx * 32, 205 - cy * 32, 0);
+                                arrowSprite.Scale = new Vector3((float)Math.Sqrt((float)(cx * cx + cy * cy)) * 0.17067f * 0.3f, (float)Math.Sqrt((float)(cx * cx + cy * cy)) * 0.17067f, 0);
+                                Vector3 CircleRotation = new Vector3(-7, 0, 0);
+                                Vector3 RotationToBomb = new Vector3(cx, cy, 0);
+                                float scalar = CircleRotation.x * RotationToBomb.x + CircleRotation.y * RotationToBomb.y + CircleRotation.z * RotationToBomb.z;
+                                float lenghts = (float)Math.Sqrt((double)(CircleRotation.x * CircleRotation.x + CircleRotation.y * CircleRotation.y + CircleRotation.z * CircleRotation.z)) * (float)Math.Sqrt((double)(RotationToBomb.x * RotationToBomb.x + RotationToBomb.y * RotationToBomb.y + RotationToBomb.z * RotationToBomb.z));
+                                float angles = (float)Math.Acos(scalar / lenghts);
 
-                            angles *= 57.29578f;
-                            angles = 90 - angles;
-                            arrowSprite.Angles = new Vector3(0, 0, angles);
+                                angles *= 57.29578f;
+                                angles = 90 - angles;
+                                arrowSprite.Angles = new Vector3(0, 0, angles);
 
-                            dlg.OnHide += () =>
-                            {
-                                if (arrowSprite != null)
+                                dlg.OnHide += () =>
                                 {
-                                    arrowSprite.DestroyImmediate();
-                                }
-                            };
+                                    if (arrowSprite != null)
+                                    {
+                                        arrowSprite.DestroyImmediate();
+                                    }
+                                };
+                            }
                             GameRoot.Profiles.Current.HelpOnBomb = true;
                             GameRoot.Profiles.Save();
                         }

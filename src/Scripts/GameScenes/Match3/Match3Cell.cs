@@ -69,6 +69,7 @@ public class Match3Cell : ChangeListener
 	private float monetTime;
 	private int monetStep;
 	private int monetStep2;
+	private Sprite takenMonet;
 	private List<int> BricksCount = new List<int>(new int[5]);
 
 	public Sprite mBackImage;
@@ -328,14 +329,14 @@ public class Match3Cell : ChangeListener
 		BrickType = iType;
 
 		Transform tr = Brick.gameObject.transform;
-		Brick.gameObject.transform.parent = destination.gameObject.transform;
-		destination.gameObject.transform.parent = tr;
+		tr.parent = gameObject.transform;
+		destination.Brick.gameObject.transform.parent = destination.gameObject.transform;
 	}
 
 	public void DestroyBrick(float wait)
 	{
-		BrickDestroyTime = wait;
 		DestroyBrick();
+		BrickDestroyTime = wait;
 	}
 
 	public void DestroyBrick()
@@ -674,6 +675,8 @@ public class Match3Cell : ChangeListener
 															Field.Scene.Enabled = true;
 															Field.Scene.Visible = true;
 															ship.Visible = false;
+															ship = null;
+															Field.Scene.ShipAvialable = false;
 															Field.Scene.mUpPanel.Position = new Vector3(Field.Scene.mUpPanel.Position.x, Field.Scene.mUpPanel.Position.y - 500, Field.Scene.mUpPanel.Position.z);
 															Field.Scene.IsShipEnabled = true;
 															if (Field.NumClosedCell <= 0 && Field.StoneCount <= 0 && !Field.PathEnabled)
@@ -749,6 +752,7 @@ public class Match3Cell : ChangeListener
 										Field.Scene.Enabled = true;
 										Field.Scene.Visible = true;
 										ship.Visible = false;
+										ship = null;
 										Field.Scene.mUpPanel.Position = new Vector3(Field.Scene.mUpPanel.Position.x, Field.Scene.mUpPanel.Position.y - 500, Field.Scene.mUpPanel.Position.z);
 										Field.Scene.IsShipEnabled = true;
 										if (!Field.PathEnabled)
@@ -833,8 +837,9 @@ public class Match3Cell : ChangeListener
 
 			if (iconMonet.MouseOver)
 			{
-				if (Input.GetMouseButtonDown(0))
+				if (Input.GetMouseButtonDown(0) && iconMonet != takenMonet)
 				{
+					takenMonet = iconMonet;
 					if ((monetTime >= 5f) && (iconMonet!=null))
 					{
 						if (monetStep2 == 0)
@@ -900,6 +905,7 @@ public class Match3Cell : ChangeListener
 				
 				Field.Scene.Enabled = true;
 			};
+			dlgMonet = null;
 		}
 		if (Field.Scene.IsM3End) 
 		{
@@ -1008,6 +1014,8 @@ public class Match3Cell : ChangeListener
 						Field.Scene.Enabled = true;
 						Field.Scene.mUpPanel.Position = new Vector3(Field.Scene.mUpPanel.Position.x, Field.Scene.mUpPanel.Position.y - 500, Field.Scene.mUpPanel.Position.z);
 						ship.Visible = false;
+						ship = null;
+						Field.Scene.ShipAvialable = false;
 						Field.Scene.IsShipEnabled = true;
 						if (Field.NumClosedCell <= 0 && Field.StoneCount <= 0 && !Field.PathEnabled)
 						{
