@@ -77,7 +77,7 @@ public class OptionsWindow : Window
 	public static OptionsWindow Create(DynamicScene callScene, DynamicScene.CrossSceneEffect effect)
 	{
 		GameObject		node = new GameObject();
-		OptionsWindow	win  = node.AddComponent<OptionsWindow>() as OptionsWindow;
+		OptionsWindow	win  = node.AddComponent<OptionsWindow>();
 		if (!win.Initialize(callScene, null, "Panels/options_scene", effect, true))
 		{
 			Logger.Message("Error create option window.");

@@ -15,7 +15,7 @@ public class PauseWindow : Window
 	public static PauseWindow Create(DynamicScene callScene, DynamicScene.CrossSceneEffect effect)
 	{
 		GameObject		node = new GameObject();
-		PauseWindow	    win  = node.AddComponent<PauseWindow>() as PauseWindow;
+		PauseWindow	    win  = node.AddComponent<PauseWindow>();
 		if (!win.Initialize(callScene, null, "Panels/pause_scene", effect, true))
 		{
 			Logger.Message("Error create pause window.");

@@ -83,7 +83,7 @@ public class ProfilesWindow : Window
 	public static ProfilesWindow Create(DynamicScene callScene, DynamicScene.CrossSceneEffect effect)
 	{
 		GameObject		node = new GameObject();
-		ProfilesWindow	win  = node.AddComponent<ProfilesWindow>() as ProfilesWindow;
+		ProfilesWindow	win  = node.AddComponent<ProfilesWindow>();
 
 		if (!win.Initialize(callScene, null, "Panels/score_scene", effect, true))
 		{

@@ -24,7 +24,7 @@ public class AskDeleteWindow : Window
 			return null;
 		}
 
-        newWindow.Depth = (float)-3.0;
+        newWindow.Depth = -3.0f;
 		newWindow.Position = new Vector3(503, 413, -1);
 		newWindow.Scale = new Vector3(1.15f, 1.2f, 1.0f);
 		newWindow.DepthInc();

@@ -44,7 +44,7 @@ public class AskExitMenu : Window
 		}
 
         // Position the window
-        newWindow.Depth = (float)-10.0;
+        newWindow.Depth = -10.0f;
 		newWindow.Position = new Vector3(512, 403, -1);
 		newWindow.DepthInc();
 
