@@ -49,11 +49,11 @@ public class OptionsWindow : Window
             if ((GameRoot.MousePosition.x <= 652.0f) && (GameRoot.MousePosition.x >= 412.0f))
                 if ((GameRoot.MousePosition.y >= 430.0f) && (GameRoot.MousePosition.y <= 460.0f))
                 {
-                    Vector3 pos1 = GameRoot.MousePosition;
-                    pos1.y = 459.0f;
-                    pos1.x = pos1.x - 24;
-                    mMusicScrollAnim.Position = pos1;
-                    GameRoot.Profiles.CurrentMusicVolue = ((pos1.x - 388.0f) / 240.0f);
+                    Vector3 musicPos = GameRoot.MousePosition;
+                    musicPos.y = 459.0f;
+                    musicPos.x = musicPos.x - 24;
+                    mMusicScrollAnim.Position = musicPos;
+                    GameRoot.Profiles.CurrentMusicVolue = ((musicPos.x - 388.0f) / 240.0f);
                 }
         }
         mMusicScrollAnim.Position = new Vector3(mMusicScroll.Position.x + mMusicScroll.Scale.x, 459.0f, 1.0f);
@@ -63,11 +63,11 @@ public class OptionsWindow : Window
             if ((GameRoot.MousePosition.x <= 652.0f) && (GameRoot.MousePosition.x >= 412.0f))
                 if ((GameRoot.MousePosition.y >= 365.0f) && (GameRoot.MousePosition.y <= 395.0f))
                 {
-                    Vector3 pos2 = GameRoot.MousePosition;
-                    pos2.y = 399.0f;
-                    pos2.x = pos2.x - 24;
-                    mSoundScrollAnim.Position = pos2;
-                    GameRoot.Profiles.CurrentSoundVolue = ((pos2.x - 388.0f) / 240.0f);
+                    Vector3 soundPos = GameRoot.MousePosition;
+                    soundPos.y = 399.0f;
+                    soundPos.x = soundPos.x - 24;
+                    mSoundScrollAnim.Position = soundPos;
+                    GameRoot.Profiles.CurrentSoundVolue = ((soundPos.x - 388.0f) / 240.0f);
                 }
         }
         mSoundScrollAnim.Position  = new Vector3( mSoundScroll.Position.x  + mSoundScroll.Scale.x, 399.0f, 1.0f) ;

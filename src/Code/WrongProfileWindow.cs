@@ -26,55 +26,55 @@ public class WrongProfileWindow : Window
     TextLabel tLabel1;
     TextLabel tLabel2;
     // создание окна
-    public static WrongProfileWindow CreateWPW(DynamicScene callScene, string mValue, DynamicScene.CrossSceneEffect effect)
+    public static WrongProfileWindow CreateWPW(DynamicScene callScene, string value, DynamicScene.CrossSceneEffect effect)
     {
         
         GameObject go = new GameObject();
-        WrongProfileWindow npw = go.AddComponent<WrongProfileWindow>();
+        WrongProfileWindow win = go.AddComponent<WrongProfileWindow>();
         
         // инициализация базового окна - параметры отображения и поведения
-        if (!npw.Initialize(callScene, null, "Panels/wrongprofile_scene", effect, true))
+        if (!win.Initialize(callScene, null, "Panels/wrongprofile_scene", effect, true))
         {
             Logger.Message("Error wrong profile name window.");
             Object.DestroyImmediate(go);
             return null;
         }
 
-        npw.tLabel1 = TextLabel.Create(go, "default", "red");
-        npw.tLabel1.Depth = GameRoot.WindowLeyer - 20;
-        npw.tLabel1.Position = new Vector3(-216f, 30f, 0);
-        npw.tLabel1.TextSize = 8f;
-        npw.tLabel1.MainColor = Tools.Color(153, 31, 12, 255);
+        win.tLabel1 = TextLabel.Create(go, "default", "red");
+        win.tLabel1.Depth = GameRoot.WindowLeyer - 20;
+        win.tLabel1.Position = new Vector3(-216f, 30f, 0);
+        win.tLabel1.TextSize = 8f;
+        win.tLabel1.MainColor = Tools.Color(153, 31, 12, 255);
 
-        npw.tLabel2 = TextLabel.Create(go, "default", "red");
-        npw.tLabel2.Depth = GameRoot.WindowLeyer - 20;
-        npw.tLabel2.Position = new Vector3(-121f, 33f, 0);
-        npw.tLabel2.TextSize = 7f;
-        npw.tLabel2.MainColor = Tools.Color(153, 31, 12, 255);
+        win.tLabel2 = TextLabel.Create(go, "default", "red");
+        win.tLabel2.Depth = GameRoot.WindowLeyer - 20;
+        win.tLabel2.Position = new Vector3(-121f, 33f, 0);
+        win.tLabel2.TextSize = 7f;
+        win.tLabel2.MainColor = Tools.Color(153, 31, 12, 255);
 
-        if (mValue == string.Empty || mValue == "|")
+        if (value == string.Empty || value == "|")
         {
-            npw.tLabel1.Text = GameRoot.Texts.GetString(27);
+            win.tLabel1.Text = GameRoot.Texts.GetString(27);
         }
         else
         {
-            npw.tLabel1.Text = GameRoot.Texts.GetString(29);
+            win.tLabel1.Text = GameRoot.Texts.GetString(29);
         }
         
 
         // обработчик щелчка по кнопке Да
-        npw.Position = new Vector3(npw.transform.parent.position.x, npw.transform.parent.position.y, npw.transform.parent.position.z);
+        win.Position = new Vector3(win.transform.parent.position.x, win.transform.parent.position.y, win.transform.parent.position.z);
 
-        npw.GetButton("OkButton").OnPress += npw.OkPress;
-        npw.GetButton("OkButton").OnKeyENTER += npw.OkPress;
-        npw.GetButton("OkButton").Over = Sprite.Create(go, "WrongProfile", "OkButtonOver");
-        npw.GetButton("OkButton").TextColorTrue = new Color(1.0f, 0.92f, 0.0f, 1.0f);
+        win.GetButton("OkButton").OnPress += win.OkPress;
+        win.GetButton("OkButton").OnKeyENTER += win.OkPress;
+        win.GetButton("OkButton").Over = Sprite.Create(go, "WrongProfile", "OkButtonOver");
+        win.GetButton("OkButton").TextColorTrue = new Color(1.0f, 0.92f, 0.0f, 1.0f);
 
         GameRoot.SoundSystem.PlaySound("showwindow");
-        npw.ActionProcessing(string.Empty);
-        npw.Show(0.2f);
+        win.ActionProcessing(string.Empty);
+        win.Show(0.2f);
 
-        return npw;
+        return win;
     }
 
     // обработчик щелчка по кнопке

@@ -60,10 +60,10 @@ public class AskExitMenu : Window
         newWindow.GetButton("YesButton").Depth = -12;
         newWindow.GetButton("NoButton").Depth = -12;
         newWindow.GetSprite("BackPicture").Depth = -11;
-        List<TextLabel> lbl = GameRoot.Texts.SplitString(newWindow, 0, 0, 300, 200, 8, GameRoot.Texts.GetString(32), TextAlignment.Center);
-        for (int i = 0; i < lbl.Count; ++i )
+        List<TextLabel> labels = GameRoot.Texts.SplitString(newWindow, 0, 0, 300, 200, 8, GameRoot.Texts.GetString(32), TextAlignment.Center);
+        for (int i = 0; i < labels.Count; ++i )
         {
-            lbl[i].Depth = -12;
+            labels[i].Depth = -12;
         }
         
         GameRoot.SoundSystem.PlaySound("showwindow");

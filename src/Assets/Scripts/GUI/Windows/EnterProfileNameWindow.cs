@@ -63,16 +63,16 @@ public class EnterProfileNameWindow : Window
 
 	public static EnterProfileNameWindow CreateEPNW(GameObject parent, DynamicScene.CrossSceneEffect effect)
 	{		
-		GameObject Obj = new GameObject();
-		Obj.transform.parent = parent.transform;
-		EnterProfileNameWindow epnw = Obj.AddComponent<EnterProfileNameWindow>();
+		GameObject go = new GameObject();
+		go.transform.parent = parent.transform;
+		EnterProfileNameWindow epnw = go.AddComponent<EnterProfileNameWindow>();
 		if(!epnw.Initialize(null, null, "Panels/epnw_scene", effect, true)){			
 			Logger.Message("Error create enter profile name window.");
-			Object.DestroyImmediate(Obj);
+			Object.DestroyImmediate(go);
 			return null;
 		}
 	
-		epnw.mTextObject = TextLabel.Create(Obj, "default", "red");
+		epnw.mTextObject = TextLabel.Create(go, "default", "red");
 		epnw.mTextObject.TextSize = 7.0f;
 		epnw.Position = new Vector3(512.0f, 500.0f, -1.0f);
 		epnw.ChangeScale(new Vector3(0.0f, 0.0f, 0.0f), new Vector3(1.0f, 1.0f, 1.0f), 0.6f, ChangeType.StartToEnd);
