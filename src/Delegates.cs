@@ -26,11 +26,11 @@ public delegate bool ParseNodeDeledate(XmlNode node, GameObject parent, ref Game
 
 public delegate void SetBoolDelegate(bool value);
 
-public delegate void SetColorDelegate(Color Color);
+public delegate void SetColorDelegate(Color value);
 
 public delegate void SetIntDelegate(int value);
 
-public delegate void SetVector3Delegate(Vector3 Color);
+public delegate void SetVector3Delegate(Vector3 value);
 
 public delegate void VoidDelegateFloat(float value);
 
