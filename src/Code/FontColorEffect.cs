@@ -16,11 +16,11 @@ public class FontColorEffect : MonoBehaviour
     void Update() 
     {
         
-        GUIText mText = (GUIText)this.GetComponent(typeof(GUIText));
+        GUIText text = (GUIText)this.GetComponent(typeof(GUIText));
 
         if (!Started)
         {
-            mText.enabled = false;
+            text.enabled = false;
             mStartUp = false;
             return;
         }
@@ -28,17 +28,17 @@ public class FontColorEffect : MonoBehaviour
         if(!mStartUp)
         {
             mStartUp = true;
-            mText.material.color = StartColor;
-            mText.enabled = true;
+            text.material.color = StartColor;
+            text.enabled = true;
         }
 
         if (Dir)
         {
-            mText.material.color = Color.Lerp(mText.material.color, EndColor, mTime);
+            text.material.color = Color.Lerp(text.material.color, EndColor, mTime);
         }
         else
         {
-            mText.material.color = Color.Lerp(mText.material.color, StartColor, mTime);
+            text.material.color = Color.Lerp(text.material.color, StartColor, mTime);
         }
 
         mTime += Time.deltaTime;

@@ -4,9 +4,9 @@ public static class LineHelper
 {
     public static LineRenderer CreateLine(GameObject parent)
     {
-        GameObject lineRenderer = new GameObject(parent.name + "LineRenderer");
-        lineRenderer.transform.parent = parent.transform;
-        LineRenderer lineRen = lineRenderer.AddComponent<LineRenderer>();
+        GameObject go = new GameObject(parent.name + "LineRenderer");
+        go.transform.parent = parent.transform;
+        LineRenderer lineRen = go.AddComponent<LineRenderer>();
         lineRen.material = new Material(Shader.Find("Sprites/Normal"));
         lineRen.transform.localScale = new Vector3(1f / parent.transform.localScale.x, 1f / parent.transform.localScale.y, 1f);
         lineRen.transform.position = new Vector3(0f, 0f, -1f);

@@ -305,14 +305,14 @@ public class Sprite : ChangeListener
     }
 
     private ChangeKey mAnimationKey;
-    public ChangeKey Play(ChangeType chType, int start, int end, int FPS)
+    public ChangeKey Play(ChangeType chType, int start, int end, int fps)
     {
         if (Visible == false)
             return null;
 
         if (IsFrameChanged == false && FramesCount > 1)
         {
-            mAnimationKey = ChangeFrame(start, end, FPS, chType);
+            mAnimationKey = ChangeFrame(start, end, fps, chType);
             return mAnimationKey;
         }
 

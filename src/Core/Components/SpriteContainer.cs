@@ -56,16 +56,16 @@ public class SpriteContainer : ChangeListener
 
     public void  Add(string sectionName, string presetName)
     {
-        Sprite id = Sprite.Create(gameObject, sectionName, presetName);
+        Sprite sprite = Sprite.Create(gameObject, sectionName, presetName);
 
-        if (id == null)
+        if (sprite == null)
         {
             Logger.Message("Error add sprite: " + presetName);
             return;
         }
 
-        mSprites.Add(new KeyValuePair<string, Sprite>(presetName, id));
-        id.Depth = -3;
+        mSprites.Add(new KeyValuePair<string, Sprite>(presetName, sprite));
+        sprite.Depth = -3;
     }
 
     public void Add(string sectionName)
