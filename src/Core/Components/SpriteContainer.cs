@@ -148,7 +148,6 @@ public class SpriteContainer : ChangeListener
     {
         GameObject gm = new GameObject("SpriteContainer");
         gm.transform.parent = parent.transform;
-        SpriteContainer cs = gm.AddComponent<SpriteContainer>();
-        return cs;
+        return gm.AddComponent<SpriteContainer>();
     }
 }

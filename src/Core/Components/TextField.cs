@@ -14,7 +14,7 @@ class TextField : ChangeListener
 
     public void  AddText(string text, Color color, TextAnchor anchor)
     {
-        TextLabel tx = TextLabel.Create(gameObject, "default", "red");
+        TextLabel.Create(gameObject, "default", "red");
     }
 
     public void  AddLine(string text, Vector3 position, Color color)
@@ -28,8 +28,7 @@ class TextField : ChangeListener
         {
             GameObject go = new GameObject();
             go.transform.parent = parent.transform;
-            TextField cs = go.AddComponent<TextField>();
-            return cs;
+            return go.AddComponent<TextField>();
         }
         catch (Exception e)
         {
