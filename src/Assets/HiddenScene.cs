@@ -86,11 +86,9 @@ public class HiddenScene : DynamicScene
 		hidden.mUpPanel.GetButton("MenuButton").OnPress+=hidden.MenuPress;
 		hidden.mDownPanel.GetButton("GlobalMapButton").OnPress+=hidden.MapPress;
 		
-		int counter=0;
 		foreach(Task task in hidden.mTasksPages[0].Values)
 		{
 			hidden.mDownPanel.AddTask(task.ID, task.TextID);
-			counter++;
 		}
 		
 		GameRoot.SoundSystem.StopAllSound(0);
@@ -139,14 +137,14 @@ public class HiddenScene : DynamicScene
 	{
 		GameRoot.Profiles.Save();
 		aeMenu=AskExitMenu.Create(this, CrossSceneEffect.Dark);
-		aeMenu.Depth=-5;
+		aeMenu.Depth=GameRoot.WindowLeyer;
 	}
 	
 	public void MapPress()
 	{
 		GameRoot.Profiles.Save();
 		aeMap=AskExitMap.Create(this, CrossSceneEffect.Dark);
-		aeMap.Depth=-5;
+		aeMap.Depth=GameRoot.WindowLeyer;
 	}
 	
 	public void OnHintPress()
@@ -345,11 +343,11 @@ public class HiddenScene : DynamicScene
 		
 		while(alfa<=4*Mathf.PI)
 		{
-			 Vector3 temp=Vector3.zero;
-			 temp.x = pos.x + Mathf.Cos(alfa) * radius;
-			 temp.y = pos.y + Mathf.Sin(alfa) * radius;
+			 Vector3 point=Vector3.zero;
+			 point.x = pos.x + Mathf.Cos(alfa) * radius;
+			 point.y = pos.y + Mathf.Sin(alfa) * radius;
 			 alfa+=0.05f;
-			 res.Add(temp);
+			 res.Add(point);
 		}
 		return res;
 	}
@@ -391,12 +389,11 @@ class PixelHuntingBuffer : System.IDisposable
 			return -1;
 		
 		int ix=(int)x;
-		ix=(int)((float)ix/(float)mSize);
+		ix=(int)((float)ix/mSize);
 		int iy=(int)y;
-		iy=(int)((float)iy/(float)mSize);
+		iy=(int)((float)iy/mSize);
 
-		int poz=(int)(ix+iy*mWidth);
-		return mData[poz]-1;
+		return mData[ix+iy*mWidth]-1;
 	}
 	
 	public void Dispose()
