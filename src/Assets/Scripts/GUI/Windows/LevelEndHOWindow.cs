@@ -15,11 +15,11 @@ public class LevelEndHOWindow : Window
 	{
 		
 		
-		GameObject Obj = new GameObject();
-		LevelEndHOWindow levEndHOWnd = Obj.AddComponent<LevelEndHOWindow>();
+		GameObject newObject = new GameObject();
+		LevelEndHOWindow levEndHOWnd = newObject.AddComponent<LevelEndHOWindow>();
 		if (!levEndHOWnd.Initialize(callScene, null, "Panels/levelHOend_scene", effect, true)){
 			Logger.Message("Error create level end HO window.");
-			Object.DestroyImmediate(Obj);
+			Object.DestroyImmediate(newObject);
 			return null;
 		}
 		
@@ -54,7 +54,7 @@ public class LevelEndHOWindow : Window
 			spritePart = levEndHOWnd.GetSprite("Part" + i.ToString());			
 			spritePart.Visible = false;
 			spritePart.Depth = 12.0f;
-			if((i != (int)(GameRoot.Profiles.Current.ShipProgress/2))&&(spritePart != null)){
+			if((i != GameRoot.Profiles.Current.ShipProgress/2)&&(spritePart != null)){
 				spritePart.DestroyImmediate();
 			}			
 		}
@@ -66,8 +66,8 @@ public class LevelEndHOWindow : Window
 			timebomb = TimeBomb.Create(GameRoot.Instance.gameObject, 0.0f);
 			timebomb.OnTime = delegate{
 				for (int i= 1; i < 19; i++){
-					if(i == (int)(GameRoot.Profiles.Current.ShipProgress / 2)){
-						levEndHOWnd.spriteShip = Sprite.Create(levEndHOWnd.gameObject, "levelHOend", "Part" + ((int)(GameRoot.Profiles.Current.ShipProgress / 2)).ToString());
+					if(i == GameRoot.Profiles.Current.ShipProgress / 2){
+						levEndHOWnd.spriteShip = Sprite.Create(levEndHOWnd.gameObject, "levelHOend", "Part" + (GameRoot.Profiles.Current.ShipProgress / 2).ToString());
 						levEndHOWnd.spriteShip.Hide(0.0f);			
 										
 					}			
@@ -77,10 +77,10 @@ public class LevelEndHOWindow : Window
 				levEndHOWnd.spriteShip.Scale = new Vector3(1.5f, 1.5f, 1.0f);			
 				levEndHOWnd.spriteShip.ChangePosition( new Vector3(512.0f, 440.0f, 1.0f), 0.0f, ChangeType.StartToEnd);
 			};
-			if((int)(GameRoot.Profiles.Current.ShipProgress/2)<4)
-				levEndHOWnd.TextPart = GameRoot.Texts.SplitString(levEndHOWnd, 512.0f, 300.0f , 450.0f, 200.0f, 7.0f, GameRoot.Texts.GetString(916)+levEndHOWnd.nameParts[(int)(GameRoot.Profiles.Current.ShipProgress/2)], TextAlignment.Center); 
+			if(GameRoot.Profiles.Current.ShipProgress/2<4)
+				levEndHOWnd.TextPart = GameRoot.Texts.SplitString(levEndHOWnd, 512.0f, 300.0f , 450.0f, 200.0f, 7.0f, GameRoot.Texts.GetString(916)+levEndHOWnd.nameParts[GameRoot.Profiles.Current.ShipProgress/2], TextAlignment.Center); 
 			else
-				levEndHOWnd.TextPart = GameRoot.Texts.SplitString(levEndHOWnd, 512.0f, 300.0f , 450.0f, 200.0f, 7.0f, GameRoot.Texts.GetString(914)+levEndHOWnd.nameParts[(int)(GameRoot.Profiles.Current.ShipProgress/2)], TextAlignment.Center); 
+				levEndHOWnd.TextPart = GameRoot.Texts.SplitString(levEndHOWnd, 512.0f, 300.0f , 450.0f, 200.0f, 7.0f, GameRoot.Texts.GetString(914)+levEndHOWnd.nameParts[GameRoot.Profiles.Current.ShipProgress/2], TextAlignment.Center); 
 			
 			GameRoot.Profiles.Current.ShipProgress = GameRoot.Profiles.Current.Chapter*2+2;
 			GameRoot.Profiles.Save();
