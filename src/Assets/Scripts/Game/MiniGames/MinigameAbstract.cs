@@ -183,31 +183,31 @@ public class MinigameAbstract : Window
         }
     }
 
-    public ChangeKey Rotate(MinigameObject object_)
+    public ChangeKey Rotate(MinigameObject element)
     {
-        if(object_ != null)
+        if(element != null)
         {
-            int v = (int)object_.Angles.z + mRotateValue;
-            return (object_.ChangeAngles(new Vector3(0, 0, v), mRotateSpeed, ChangeType.StartToEnd));
+            int angle = (int)element.Angles.z + mRotateValue;
+            return element.ChangeAngles(new Vector3(0, 0, angle), mRotateSpeed, ChangeType.StartToEnd);
         }
         return null;
     }
     
-    public ChangeKey RotateRight(MinigameObject object_)
+    public ChangeKey RotateRight(MinigameObject element)
     {
-        if(object_ != null)
+        if(element != null)
         {
-            int v = (int)object_.Angles.z - mRotateValue;
-            return (object_.ChangeAngles(new Vector3(0, 0, v), mRotateSpeed, ChangeType.StartToEnd));
+            int angle = (int)element.Angles.z - mRotateValue;
+            return element.ChangeAngles(new Vector3(0, 0, angle), mRotateSpeed, ChangeType.StartToEnd);
         }
         return null;
     }
     
-    public void Rotate(MinigameObject object_, float rotatSpeed)
+    public void Rotate(MinigameObject element, float rotatSpeed)
     {
-        if(object_ != null)
+        if(element != null)
         {
-            object_.ChangeAngles(new Vector3(0, 0, object_.Angles.z + mRotateValue), rotatSpeed, ChangeType.StartToEnd);
+            element.ChangeAngles(new Vector3(0, 0, element.Angles.z + mRotateValue), rotatSpeed, ChangeType.StartToEnd);
         }
     }
 
@@ -253,13 +253,13 @@ public class MinigameAbstract : Window
     , bool                          hideOnLoad
     )
     {
-        ParseNodeDeledate ms = MiniganeAbstractParseObjects;
+        ParseNodeDeledate parseNodes = MiniganeAbstractParseObjects;
         if(parseDelegate != null)
         {
-            ms += parseDelegate;
+            parseNodes += parseDelegate;
         }
 
-        if(!base.Initialize(null, ms, "Minigames/" + sceneFileName + "/scene", effect, true))
+        if(!base.Initialize(null, parseNodes, "Minigames/" + sceneFileName + "/scene", effect, true))
         {
             Logger.Message("Create minigame error." + sceneFileName);
             return false;
@@ -284,13 +284,13 @@ public class MinigameAbstract : Window
     public void MapPress()
     {
         AskExitMap ae = AskExitMap.Create(this, CrossSceneEffect.Dark);
-        ae.Depth = -5;
+        ae.Depth = GameRoot.WindowLeyer;
     }
     public void MenuPress()
     {
         GameRoot.Profiles.Save();
         AskExitMenu ae = AskExitMenu.Create(this, CrossSceneEffect.Dark);
-        ae.Depth = -5;
+        ae.Depth = GameRoot.WindowLeyer;
     }
     private void Skip()
     {

@@ -3,8 +3,8 @@ using UnityEngine;
 
 public class MinigameObject : ChangeListener
 {
-	System.Boolean mIsLocked = false;
-	Transform wasJoint=null;
+	bool mIsLocked = false;
+	Transform mParentBeforeJoin=null;
 	public bool mIsTruePosition=false;
 	private MinigameAbstract mScene;
 	public bool IsConected;
@@ -69,16 +69,16 @@ public class MinigameObject : ChangeListener
 	public VoidDelegateVoid OnJoint; 
 	public VoidDelegateVoid OnUnjoint;
 
-	public void JoinToObject(GameObject object_)
+	public void JoinToObject(GameObject target)
 	{
-		if(object_ != null)
+		if(target != null)
 		{
-			wasJoint = gameObject.transform.parent;
-			gameObject.transform.parent = object_.transform;
+			mParentBeforeJoin = gameObject.transform.parent;
+			gameObject.transform.parent = target.transform;
 		}
-		else if(wasJoint != null)
+		else if(mParentBeforeJoin != null)
 		{
-			gameObject.transform.parent = wasJoint;
+			gameObject.transform.parent = mParentBeforeJoin;
 		}
 	}
 	public bool IsLocked
@@ -206,9 +206,9 @@ public class MinigameObject : ChangeListener
 	{
 		GameObject newObject = new GameObject();
 		newObject.transform.parent = parent.transform;
-		MinigameObject temp = newObject.AddComponent<MinigameObject>();
-		temp.mScene = parent.GetComponent<MinigameAbstract>();
-		return temp;
+		MinigameObject element = newObject.AddComponent<MinigameObject>();
+		element.mScene = parent.GetComponent<MinigameAbstract>();
+		return element;
 	}
 
 	void OnDrawGizmos()
@@ -229,8 +229,8 @@ public class MinigameObject : ChangeListener
 		{
 			for (int i = 0, cnt = mRegion.TransformedPoints.Count; i < cnt - 1; i++)
 			{
-				Vector3 start = (Vector3)mRegion.TransformedPoints[i];
-				Vector3 end = (Vector3)mRegion.TransformedPoints[i + 1];
+				Vector3 start = mRegion.TransformedPoints[i];
+				Vector3 end = mRegion.TransformedPoints[i + 1];
 				Gizmos.DrawLine(start, end);
 			}
 		}
@@ -238,8 +238,8 @@ public class MinigameObject : ChangeListener
 		Gizmos.color = Color.red;
 		for (int i = 0, cnt = mDestinationRegion.Points.Count; i < cnt - 1; i++)
 		{
-			Vector3 start = (Vector3)mDestinationRegion.Points[i];
-			Vector3 end = (Vector3)mDestinationRegion.Points[i + 1];
+			Vector3 start = mDestinationRegion.Points[i];
+			Vector3 end = mDestinationRegion.Points[i + 1];
 			Gizmos.DrawLine(start, end);
 		}
 	}
