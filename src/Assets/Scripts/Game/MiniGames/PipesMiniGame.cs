@@ -41,15 +41,15 @@ public class PipesMiniGame : MinigameAbstract
 
 		foreach(var elem in script.mElements.Values)
 		{
-			int num = Tools.Randomize.Int(0, 3);
+			int direction = Tools.Randomize.Int(0, 3);
 
 			if(elem.mType > 3)
 			{
-				while(randomDirection[num] == elem.TrueAngles.z)
+				while(randomDirection[direction] == elem.TrueAngles.z)
 				{
-					num = Tools.Randomize.Int(0, 3);
+					direction = Tools.Randomize.Int(0, 3);
 				}
-				elem.Angles = new Vector3(0f,0f,randomDirection[num]);
+				elem.Angles = new Vector3(0f,0f,randomDirection[direction]);
 			}
 			else
 				elem.Angles = new Vector3(0f,0f,elem.Angles.z+90f);
@@ -90,24 +90,24 @@ public class PipesMiniGame : MinigameAbstract
 		float positionX = 220f;
 		float positionY = 0f;
 
-		int HEIGHT_ = 0;
+		int rows = 0;
 
 		if(this.name == "River Puzzle2" || this.name == "River Puzzle3")
 		{
 		positionY = 684f;
-		HEIGHT_ = 8;
+		rows = 8;
 		}
 		else
 		{
 		positionY = 620f;
-		HEIGHT_ = 7;
+		rows = 7;
 		}
 
 
 
 		int index = 0;
 		
-		for(int y = 0; y < HEIGHT_; y++)
+		for(int y = 0; y < rows; y++)
 		{
 
 			for(int x = 0; x < 10; x++)
@@ -208,18 +208,18 @@ public class PipesMiniGame : MinigameAbstract
 			{
 				if(Mathf.Abs(mSelected.Angles.z - 90f)<= 0.01f)
 				{
-					Vector3 temp = mSelected.Angles;
+					Vector3 angles = mSelected.Angles;
 
-					temp.z += 180f;
-					mSelected.Angles = temp;
+					angles.z += 180f;
+					mSelected.Angles = angles;
 					mSelected.TrueAngles = mSelected.Angles;
 				}
 				else if (Mathf.Abs(mSelected.Angles.z - 270f)<= 0.01f)
 				{
-					Vector3 temp = mSelected.Angles;
+					Vector3 angles = mSelected.Angles;
 					
-					temp.z -= 180f;
-					mSelected.Angles = temp;
+					angles.z -= 180f;
+					mSelected.Angles = angles;
 					mSelected.TrueAngles = mSelected.Angles;
 				}
 			}
@@ -227,10 +227,10 @@ public class PipesMiniGame : MinigameAbstract
 			{
 				if(Mathf.Abs(mSelected.Angles.z - 180f)<= 0.01f)
 				{
-					Vector3 temp = mSelected.Angles;
+					Vector3 angles = mSelected.Angles;
 					
-					temp.z += 180f;
-					mSelected.Angles = temp;
+					angles.z += 180f;
+					mSelected.Angles = angles;
 					mSelected.TrueAngles = mSelected.Angles;
 				}
 				else if (Mathf.Abs(mSelected.Angles.z)<= 0.01f)

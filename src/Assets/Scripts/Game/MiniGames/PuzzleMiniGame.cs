@@ -142,12 +142,12 @@ public class PuzzleMiniGame : MinigameAbstract
 	}
 	private void	ShuflePuzzles()
 	{
-		bool IsCntnu = false;
+		bool shuffleAll = false;
 		foreach (var elem in mElements.Values)
 		{
-			if (Tools.Randomize.Int(0, 100) > 20 || IsCntnu)
+			if (Tools.Randomize.Int(0, 100) > 20 || shuffleAll)
 			{
-				IsCntnu = true;
+				shuffleAll = true;
 				if(elem.DestinationRegion!=null)
 				{
 					while(elem.DestinationRegion.Inside(elem.Position2D))
