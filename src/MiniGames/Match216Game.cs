@@ -16,14 +16,14 @@ public class Match216Game : MinigameAbstract
 	#region NewMethods
 	public static Match216Game Create( GameObject parent, string sceneName, string ActionString, DynamicScene.CrossSceneEffect effect)
 	{	
-		GameObject obj = new GameObject(sceneName);
-		obj.transform.parent = parent.transform;
+		GameObject newObject = new GameObject(sceneName);
+		newObject.transform.parent = parent.transform;
 		
-		Match216Game game = obj.AddComponent<Match216Game>();
+		Match216Game game = newObject.AddComponent<Match216Game>();
 		if (!game.Initialize(null, null, sceneName, effect))
 		{
 			Logger.Message("Error create Match216 minigame.");
-			DestroyImmediate(obj);
+			DestroyImmediate(newObject);
 			return null;
 		}
 		
@@ -32,13 +32,13 @@ public class Match216Game : MinigameAbstract
 		int[] types=new int[8];
 		foreach (MinigameObject gameElement in game.mElements.Values)
 		{
-			int temp=Tools.Randomize.Int(0,7);
-			while(types[temp]>1)
+			int type=Tools.Randomize.Int(0,7);
+			while(types[type]>1)
 			{
-				temp=Tools.Randomize.Int(0,7);
+				type=Tools.Randomize.Int(0,7);
 			}
-			gameElement.Type=temp+1;
-			types[temp]++;
+			gameElement.Type=type+1;
+			types[type]++;
 		}
 		game.MakeHelp(38);
 		// Show.

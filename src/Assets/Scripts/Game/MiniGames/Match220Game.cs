@@ -31,17 +31,17 @@ public class Match220Game : MinigameAbstract
         }
         game.WinRules += game.WinMatch220Rules;
         game.OnSkip += game.Skip;
-        int[] Points = new int[10];
+        int[] types = new int[10];
         foreach( MinigameObject mp in game.mElements.Values)
         {
             mp.Scale = new Vector3(0.8f, 0.8f, 1f);
-            int v = Tools.Randomize.Int(0, 9);
-            while(Points[v] > 1)
+            int type = Tools.Randomize.Int(0, 9);
+            while(types[type] > 1)
             {
-                v = Tools.Randomize.Int(0, 9);
+                type = Tools.Randomize.Int(0, 9);
             }
-            mp.Type = v + 1;
-            Points[v]++;
+            mp.Type = type + 1;
+            types[type]++;
         }
         game.MakeHelp(38);
         game.ActionProcessing(ActionString);

@@ -31,16 +31,16 @@ public class Match2Game : MinigameAbstract
         }
         game.WinRules += game.WinMatch2Rules;
         game.OnSkip += game.Skip;
-        int[] Points = new int[6];
+        int[] types = new int[6];
         foreach( MinigameObject mp in game.mElements.Values)
         {
-            int v = Tools.Randomize.Int(0, 5);
-            while(Points[v] > 1)
+            int type = Tools.Randomize.Int(0, 5);
+            while(types[type] > 1)
             {
-                v = Tools.Randomize.Int(0, 5);
+                type = Tools.Randomize.Int(0, 5);
             }
-            mp.Type = v + 1;
-            Points[v]++;
+            mp.Type = type + 1;
+            types[type]++;
         }
         game.MakeHelp(38);
         game.ActionProcessing(ActionString);
