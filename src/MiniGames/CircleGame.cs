@@ -4,7 +4,7 @@ using System.IO;
 public class CircleGame : MinigameAbstract
 {
 	float startTime=0;
-	MinigameObject objct;
+	MinigameObject mSelected;
 	MinigameObject[] objs = new MinigameObject[5];
 
 	bool  IsPress=false;
@@ -20,32 +20,32 @@ public class CircleGame : MinigameAbstract
 	
 	public static CircleGame Create(GameObject parent, string sceneName, string ActionString, DynamicScene.CrossSceneEffect effect)
 	{	
-		GameObject obj = new GameObject(sceneName);
-		obj.transform.parent = parent.transform;
+		GameObject newObject = new GameObject(sceneName);
+		newObject.transform.parent = parent.transform;
 		
-		CircleGame game = obj.AddComponent<CircleGame>();
+		CircleGame game = newObject.AddComponent<CircleGame>();
 		if (!game.Initialize(null, null, sceneName, effect))
 		{
 			Logger.Message("Error create Circle minigame.");
-			DestroyImmediate(obj);
+			DestroyImmediate(newObject);
 			return null;
 		}
 		
 		game.WinRules += game.WinCircleRules;   //AddWinRules
 		game.OnSkip     += game.Skip;       //AddSkip
 		
-		int tmpInt = 0;
+		int index = 0;
 		foreach (MinigameObject gameElement in game.mElements.Values)
 		{
-			game.objs[tmpInt]=gameElement;
+			game.objs[index]=gameElement;
 			gameElement.Picture.MainColor = new Color(0.9f,0.9f,0.9f,1f);
 			
-			float q=Tools.Randomize.Int(0,359);
-			if(tmpInt!=0)
+			float angle=Tools.Randomize.Int(0,359);
+			if(index!=0)
 			{
-				gameElement.transform.Rotate(new Vector3(0,0,q));
+				gameElement.transform.Rotate(new Vector3(0,0,angle));
 			}
-			tmpInt++;
+			index++;
 		}
 		game.objs[0].Enabled=false;
 		
@@ -61,7 +61,7 @@ public class CircleGame : MinigameAbstract
 	void    	Update()
 	{
 		if (!UpdateAbstractMinigame()) return;
-		float ty=0;
+		float radius=0;
 		float dist=Mathf.Sqrt((GameRoot.MousePosition.x-580)*(GameRoot.MousePosition.x-580)
             +(GameRoot.MousePosition.y-405)*(GameRoot.MousePosition.y-405));
 		if(!IsEnd&&!IsPress){
@@ -93,12 +93,12 @@ public class CircleGame : MinigameAbstract
 		if(!IsEnd){
 			if(Input.GetMouseButton(0))
 			{
-				if(objct== null)
-				objct=GetOnMouseElement();
-				ty= Mathf.Sqrt((GameRoot.MousePosition.x-580)*(GameRoot.MousePosition.x-580)+(GameRoot.MousePosition.y-405)*(GameRoot.MousePosition.y-405));
-				if(objct!=null&&ty>81)
+				if(mSelected== null)
+				mSelected=GetOnMouseElement();
+				radius= Mathf.Sqrt((GameRoot.MousePosition.x-580)*(GameRoot.MousePosition.x-580)+(GameRoot.MousePosition.y-405)*(GameRoot.MousePosition.y-405));
+				if(mSelected!=null&&radius>81)
 				{
-					objct.Picture.MainColor = new Color32(255,255,255,255);
+					mSelected.Picture.MainColor = new Color32(255,255,255,255);
 					IsPress=true;
 					startTime+=Time.deltaTime;
 					if(startTime>=0.01f)
@@ -109,53 +109,53 @@ public class CircleGame : MinigameAbstract
 							IsStart=false;	
 						}
 						endMouse=GameRoot.MousePosition;
-						Vector3 ppp=startMouse-endMouse;
-						if(objct!= objs[0]&&(ppp).magnitude>1)
+						Vector3 mouseDelta=startMouse-endMouse;
+						if(mSelected!= objs[0]&&mouseDelta.magnitude>1)
 						{
 							startMouse=(startMouse-new Vector3(580,405,0)).normalized;
 							endMouse=(endMouse-new Vector3(580,405,0)).normalized;
 							if(GameRoot.MousePosition.x>=580&&GameRoot.MousePosition.y>=405)
 							{
-								if(ppp.y<0||ppp.x>0)
+								if(mouseDelta.y<0||mouseDelta.x>0)
 								{
-									objct.Angles=new Vector3(0,0,objct.Angles.z+Vector3.Angle(startMouse,endMouse));
+									mSelected.Angles=new Vector3(0,0,mSelected.Angles.z+Vector3.Angle(startMouse,endMouse));
 								}
 								else
 								{
-									objct.Angles=new Vector3(0,0,objct.Angles.z-Vector3.Angle(startMouse,endMouse));
+									mSelected.Angles=new Vector3(0,0,mSelected.Angles.z-Vector3.Angle(startMouse,endMouse));
 								}
 							}
 							else if(GameRoot.MousePosition.x>=580&&GameRoot.MousePosition.y<405)
 							{
-								if(ppp.y<0||ppp.x<0)
+								if(mouseDelta.y<0||mouseDelta.x<0)
 								{	
-									objct.Angles=new Vector3(0,0,objct.Angles.z+Vector3.Angle(startMouse,endMouse));
+									mSelected.Angles=new Vector3(0,0,mSelected.Angles.z+Vector3.Angle(startMouse,endMouse));
 								}
 								else
 								{
-									objct.Angles=new Vector3(0,0,objct.Angles.z-Vector3.Angle(startMouse,endMouse));
+									mSelected.Angles=new Vector3(0,0,mSelected.Angles.z-Vector3.Angle(startMouse,endMouse));
 								}
 							}
 							else if(GameRoot.MousePosition.x<580&&GameRoot.MousePosition.y>=405)
 							{
-								if(ppp.y>0||ppp.x>0)
+								if(mouseDelta.y>0||mouseDelta.x>0)
 								{
-									objct.Angles=new Vector3(0,0,objct.Angles.z+Vector3.Angle(startMouse,endMouse));
+									mSelected.Angles=new Vector3(0,0,mSelected.Angles.z+Vector3.Angle(startMouse,endMouse));
 								}
 								else
 								{
-									objct.Angles=new Vector3(0,0,objct.Angles.z-Vector3.Angle(startMouse,endMouse));
+									mSelected.Angles=new Vector3(0,0,mSelected.Angles.z-Vector3.Angle(startMouse,endMouse));
 								}
 							}
 							else if(GameRoot.MousePosition.x<580&&GameRoot.MousePosition.y<405)
 							{
-								if(ppp.y>0||ppp.x<0)
+								if(mouseDelta.y>0||mouseDelta.x<0)
 								{
-									objct.Angles=new Vector3(0,0,objct.Angles.z+Vector3.Angle(startMouse,endMouse));
+									mSelected.Angles=new Vector3(0,0,mSelected.Angles.z+Vector3.Angle(startMouse,endMouse));
 								}
 								else
 								{
-									objct.Angles=new Vector3(0,0,objct.Angles.z-Vector3.Angle(startMouse,endMouse));
+									mSelected.Angles=new Vector3(0,0,mSelected.Angles.z-Vector3.Angle(startMouse,endMouse));
 								}
 							}
 						}
@@ -167,11 +167,11 @@ public class CircleGame : MinigameAbstract
 			if(Input.GetMouseButtonUp(0))
 			{
 				IsStart=true;
-				if(objct !=null)
+				if(mSelected !=null)
 				{
 					IsPress=false;
-					objct.Picture.MainColor = new Color(0.9f,0.9f,0.9f,1f);
-					objct=null;
+					mSelected.Picture.MainColor = new Color(0.9f,0.9f,0.9f,1f);
+					mSelected=null;
 				}
 			}
 		}
@@ -209,11 +209,11 @@ public class CircleGame : MinigameAbstract
     }
 	public void WinCircleRules()
 	{
-		foreach(MinigameObject mObject in mElements.Values)
+		foreach(MinigameObject gameElement in mElements.Values)
 		{
-			if(!(Mathf.Abs(mObject.Angles.z)<=5))
+			if(!(Mathf.Abs(gameElement.Angles.z)<=5))
 			{
-                if(!(Mathf.Abs(mObject.Angles.z-359)<=5))
+                if(!(Mathf.Abs(gameElement.Angles.z-359)<=5))
 				{
 					return;
 				}

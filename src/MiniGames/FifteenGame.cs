@@ -15,14 +15,14 @@ public class FifteenGame : MinigameAbstract
 	#region NewMethods
 	public static FifteenGame Create( GameObject parent, string sceneName,string ActionString, DynamicScene.CrossSceneEffect effect)
 	{	
-		GameObject obj = new GameObject(sceneName);
-		obj.transform.parent = parent.transform;
+		GameObject newObject = new GameObject(sceneName);
+		newObject.transform.parent = parent.transform;
 		
-		FifteenGame game = obj.AddComponent<FifteenGame>();
+		FifteenGame game = newObject.AddComponent<FifteenGame>();
 		if (!game.Initialize(null, null, sceneName, effect))
 		{
 			Logger.Message("Error create fiftgame uzorgame.");
-			DestroyImmediate(obj);
+			DestroyImmediate(newObject);
 			return null;
 		}
 		//Hide Image.
@@ -34,12 +34,12 @@ public class FifteenGame : MinigameAbstract
 			sprite.Visible = false;
 		}
 		//Register game element.
-		int tmp=15;
+		int cell=15;
 		foreach(MinigameObject gameElement in game.mElements.Values)
 		{
-			tmp--;
-			gameElement.mType=tmp;
-			gameElement.TrueTypes=tmp;//saves the true start cell number
+			cell--;
+			gameElement.mType=cell;
+			gameElement.TrueTypes=cell;//saves the true start cell number
 			gameElement.TruePositions=gameElement.Position;
 			gameElement.Picture.MainColor = new Color(0.8f,0.8f,0.8f,1f);
 		}
@@ -79,131 +79,123 @@ public class FifteenGame : MinigameAbstract
 	}
 	
 
-	private void MovePiece(MinigameObject mObject)
+	private void MovePiece(MinigameObject piece)
 	{
-        if(mObject.mType%4==EmptyCell%4)
+        if(piece.mType%4==EmptyCell%4)
         {
-			int num=(mObject.mType-EmptyCell)/4;
-			if(num>0)
-			for(int i=1;i<=num;i++)
+			int steps=(piece.mType-EmptyCell)/4;
+			if(steps>0)
+			for(int i=1;i<=steps;i++)
 			{
 				EmptyCell=EmptyCell+4;
-				MinigameObject temp=GamesObject[EmptyCell];
 				
 				GamesObject[EmptyCell].mType=GamesObject[EmptyCell].mType-4;
 				Vector3 move=GamesObject[EmptyCell].Position;
 				move.y=move.y+115;
 				GamesObject[EmptyCell].ChangePosition(move,0.1f,ChangeType.StartToEnd);
-				GamesObject[EmptyCell-4]=temp;
+				GamesObject[EmptyCell-4]=GamesObject[EmptyCell];
 				
 				GamesObject[EmptyCell]=null;
 			}
 			else
-			for(int i=1;i<=-num;i++)
+			for(int i=1;i<=-steps;i++)
 			{
 				EmptyCell=EmptyCell-4;
-				MinigameObject temp=GamesObject[EmptyCell];
 				
 				GamesObject[EmptyCell].mType=GamesObject[EmptyCell].mType+4;
 				Vector3 move=GamesObject[EmptyCell].Position;
 				move.y=move.y-115;
 				GamesObject[EmptyCell].ChangePosition(move,0.1f,ChangeType.StartToEnd);
-				GamesObject[EmptyCell+4]=temp;
+				GamesObject[EmptyCell+4]=GamesObject[EmptyCell];
 				
 				GamesObject[EmptyCell]=null;
 			}
         }
-        if(mObject.mType/4==EmptyCell/4)
+        if(piece.mType/4==EmptyCell/4)
         {
-			int num=mObject.mType-EmptyCell;	
-			if(num>0)
-			for(int i=1;i<=num;i++)
+			int steps=piece.mType-EmptyCell;	
+			if(steps>0)
+			for(int i=1;i<=steps;i++)
 			{
 				EmptyCell=EmptyCell+1;	
-				MinigameObject temp=GamesObject[EmptyCell];
 				
 				GamesObject[EmptyCell].mType=GamesObject[EmptyCell].mType-1;
 				Vector3 move=GamesObject[EmptyCell].Position;
 				move.x=move.x-115;
 				GamesObject[EmptyCell].ChangePosition(move,0.1f,ChangeType.StartToEnd);
-				GamesObject[EmptyCell-1]=temp;
+				GamesObject[EmptyCell-1]=GamesObject[EmptyCell];
 				GamesObject[EmptyCell]=null;
 			}
 			else
-			for(int i=1;i<=-num;i++)
+			for(int i=1;i<=-steps;i++)
 			{
 				EmptyCell=EmptyCell-1;	
-				MinigameObject temp=GamesObject[EmptyCell];
 				GamesObject[EmptyCell].mType=GamesObject[EmptyCell].mType+1;
 				Vector3 move=GamesObject[EmptyCell].Position;
 				move.x=move.x+115;
 				GamesObject[EmptyCell].ChangePosition(move,0.1f,ChangeType.StartToEnd);
-				GamesObject[EmptyCell+1]=temp;
+				GamesObject[EmptyCell+1]=GamesObject[EmptyCell];
 				GamesObject[EmptyCell]=null;
 			}
         }
     }
-	private void MovePieceShuffle(MinigameObject mObject)
+	private void MovePieceShuffle(MinigameObject piece)
 	{
-        if(mObject.mType%4==EmptyCell%4)
+        if(piece.mType%4==EmptyCell%4)
         {
-			int num=(mObject.mType-EmptyCell)/4;
-			if(num>0)
-			for(int i=1;i<=num;i++)
+			int steps=(piece.mType-EmptyCell)/4;
+			if(steps>0)
+			for(int i=1;i<=steps;i++)
 			{
 				EmptyCell=EmptyCell+4;
-				MinigameObject temp=GamesObject[EmptyCell];
 				
 				GamesObject[EmptyCell].mType=GamesObject[EmptyCell].mType-4;
 				Vector3 move=GamesObject[EmptyCell].Position;
 				move.y=move.y+115;
 				GamesObject[EmptyCell].Position=move;
-				GamesObject[EmptyCell-4]=temp;
+				GamesObject[EmptyCell-4]=GamesObject[EmptyCell];
 				
 				GamesObject[EmptyCell]=null;
 			}
 			else
-			for(int i=1;i<=-num;i++)
+			for(int i=1;i<=-steps;i++)
 			{
 				EmptyCell=EmptyCell-4;
-				MinigameObject temp=GamesObject[EmptyCell];
 				
 				GamesObject[EmptyCell].mType=GamesObject[EmptyCell].mType+4;
 				Vector3 move=GamesObject[EmptyCell].Position;
 				move.y=move.y-115;
 				GamesObject[EmptyCell].Position=move;
-				GamesObject[EmptyCell+4]=temp;
+				GamesObject[EmptyCell+4]=GamesObject[EmptyCell];
 				
 				GamesObject[EmptyCell]=null;
 			}
         }
         else
-        if(mObject.mType/4==EmptyCell/4)
+        if(piece.mType/4==EmptyCell/4)
         {
-			int num=mObject.mType-EmptyCell;	
-			if(num>0)
-			for(int i=1;i<=num;i++)
+			int steps=piece.mType-EmptyCell;	
+			if(steps>0)
+			for(int i=1;i<=steps;i++)
 			{
 				EmptyCell=EmptyCell+1;	
-				MinigameObject temp=GamesObject[EmptyCell];
 				
 				GamesObject[EmptyCell].mType=GamesObject[EmptyCell].mType-1;
 				Vector3 move=GamesObject[EmptyCell].Position;
 				move.x=move.x-115;
 				GamesObject[EmptyCell].Position=move;
-				GamesObject[EmptyCell-1]=temp;
+				GamesObject[EmptyCell-1]=GamesObject[EmptyCell];
 				GamesObject[EmptyCell]=null;
 			}
 			else
-			for(int i=1;i<=-num;i++)
+			for(int i=1;i<=-steps;i++)
 			{
 				EmptyCell=EmptyCell-1;	
-				MinigameObject temp=GamesObject[EmptyCell];
 				GamesObject[EmptyCell].mType=GamesObject[EmptyCell].mType+1;
 				Vector3 move=GamesObject[EmptyCell].Position;
 				move.x=move.x+115;
 				GamesObject[EmptyCell].Position=move;
-				GamesObject[EmptyCell+1]=temp;
+				GamesObject[EmptyCell+1]=GamesObject[EmptyCell];
 				GamesObject[EmptyCell]=null;
 			}
         }
@@ -212,31 +204,31 @@ public class FifteenGame : MinigameAbstract
     {
 		for(int i=0;i<number;i++)
 		{
-			List<int> temArr=new List<int>();
+			List<int> candidates=new List<int>();
 			for(int j=0;j<16;j++)
 			{
 			
 				if(i%2==0&&EmptyCell%4==j%4&&EmptyCell!=j)
 				{
-					temArr.Add(j);
+					candidates.Add(j);
 				}
 				else
 				if(i%2==1&&EmptyCell/4==j/4&&EmptyCell!=j)
 				{
-					temArr.Add(j);
+					candidates.Add(j);
 				}
 			}
-			int t=Tools.Randomize.Int(0,temArr.Count-1);
-			MovePieceShuffle(GamesObject[temArr[t]]);
+			int index=Tools.Randomize.Int(0,candidates.Count-1);
+			MovePieceShuffle(GamesObject[candidates[index]]);
 		}
 	}
  
     private void FiftGameWinRules()
     {
-		foreach(MinigameObject mObject in mElements.Values)
+		foreach(MinigameObject piece in mElements.Values)
 		{
 			
-				if(mObject.TrueTypes!=mObject.mType)
+				if(piece.TrueTypes!=piece.mType)
 				{
 					return;
 				}
