@@ -18,12 +18,12 @@ public class SkipMiniGamesWindow : Window
 	//------------------------------------------------------------------------
 	public static SkipMiniGamesWindow Create(DynamicScene callScene, DynamicScene.CrossSceneEffect effect)
 	{
-		GameObject		node = new GameObject();
-		SkipMiniGamesWindow	win  = node.AddComponent<SkipMiniGamesWindow>() as SkipMiniGamesWindow;
+		GameObject		newObject = new GameObject();
+		SkipMiniGamesWindow	win  = newObject.AddComponent<SkipMiniGamesWindow>();
 		if (!win.Initialize(callScene, null, "Panels/skipminigame_scene", effect, true))
 		{
 			Logger.Message("Error wrong skipminigame window.");
-			Object.DestroyImmediate(node);
+			Object.DestroyImmediate(newObject);
 			return null;
 		}
 

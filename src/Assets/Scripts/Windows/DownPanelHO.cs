@@ -60,7 +60,7 @@ public class DownPanelHO : Window
 
         newWindow.mAnims = SpriteContainer.Create(newObject);
 
-        if (!newWindow.Initialize(callScene, new ParseNodeDeledate(newWindow.DownPanelHOParse), "Panels/downpanelho_scene", effect, false))
+        if (!newWindow.Initialize(callScene, newWindow.DownPanelHOParse, "Panels/downpanelho_scene", effect, false))
         {
             Logger.Message("Error create downpanel window.");
             DestroyImmediate(newObject);
@@ -69,8 +69,8 @@ public class DownPanelHO : Window
 
         try
         {
-            newWindow.GetButton("OptionButton").OnPress = new VoidDelegateVoid(newWindow.OptionButtonPress);
-            newWindow.GetButton("GlobalMapButton").OnMouseEnter = new VoidDelegateVoid(newWindow.AnimParrots);
+            newWindow.GetButton("OptionButton").OnPress = newWindow.OptionButtonPress;
+            newWindow.GetButton("GlobalMapButton").OnMouseEnter = newWindow.AnimParrots;
         }
         catch
         {

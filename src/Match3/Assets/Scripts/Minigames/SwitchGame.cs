@@ -104,21 +104,21 @@ public class SwitchGame : MinigameAbstract
     /// <summary>
     /// Измение позиции
     /// </summary>
-    /// <param name="mObject1"></param>
-    /// <param name="mObject2"></param>
-    private void ChangePos(MinigameObject mObject1, MinigameObject mObject2)
+    /// <param name="object1"></param>
+    /// <param name="object2"></param>
+    private void ChangePos(MinigameObject object1, MinigameObject object2)
     {
         Vector3 V1 = Vector3.zero;
         Vector3 V2 = Vector3.zero;
 
-        mObject1.Picture.MainColor = new Color(0.7f, 0.7f, 0.7f, 1f);
-        mObject2.Picture.MainColor = new Color(0.7f, 0.7f, 0.7f, 1f);
+        object1.Picture.MainColor = new Color(0.7f, 0.7f, 0.7f, 1f);
+        object2.Picture.MainColor = new Color(0.7f, 0.7f, 0.7f, 1f);
 
-        V1 = mObject1.Position;
-        V2 = mObject2.Position;
+        V1 = object1.Position;
+        V2 = object2.Position;
 
-        mObject1.ChangePosition(V2, 0.1f, ChangeType.StartToEnd);
-        mObject2.ChangePosition(V1, 0.1f, ChangeType.StartToEnd);
+        object1.ChangePosition(V2, 0.1f, ChangeType.StartToEnd);
+        object2.ChangePosition(V1, 0.1f, ChangeType.StartToEnd);
     }
 
     /// <summary>
@@ -131,10 +131,10 @@ public class SwitchGame : MinigameAbstract
         for (int i = 0; i < count; i++)
         {
             int rn1 = Tools.Randomize.Int(0, counts - 1);
-            System.Object buff = objects[rn1].Position;
+            Vector3 buff = objects[rn1].Position;
             int rn2 = Tools.Randomize.Int(0, counts - 1);
             objects[rn1].Position = objects[rn2].Position;
-            objects[rn2].Position = (Vector3) buff;
+            objects[rn2].Position = buff;
         }
     }
 

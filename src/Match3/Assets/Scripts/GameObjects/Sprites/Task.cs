@@ -52,12 +52,12 @@ public class Task : Sprite
         Pos.Add(new Vector3(512f, -250f, Depth));
         ChangePosition(ref Pos, 3.5f, ChangeType.StartToEnd);
 
-        Color NewColor = MainColor;
+        Color oldColor = MainColor;
         ChangeColor(new Color(0f, 0f, 0f, 0f), 1f, ChangeType.StartToEnd);
         TimeBomb.Create(GameRoot.Instance.gameObject, 4f).OnTime = delegate()
         {
             if (this != null)
-                ChangeColor(NewColor, 0f, ChangeType.StartToEnd);
+                ChangeColor(oldColor, 0f, ChangeType.StartToEnd);
         };
     }
 
