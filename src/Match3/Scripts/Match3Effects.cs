@@ -1143,21 +1143,21 @@ public class Match3Effects: Match3Field
    					var currCell = BrickableCell(fX, fY);
 					if(currCell != null)
 					{
-						var po = ParticlesEmitter.Create(Scene.gameObject, "artefact3");
-						if(po != null)
+						var emitter = ParticlesEmitter.Create(Scene.gameObject, "artefact3");
+						if(emitter != null)
 						{
-							po.Depth = GameRoot.ParticleLeyer;
+							emitter.Depth = GameRoot.ParticleLeyer;
 							var path = new List<Vector3>();
 							path.Add(new Vector3(523, 52, 0));
 							path.Add(new Vector3(Randomize.Int(200, 800), Randomize.Int(200, 800), 0));
 							path.Add(CellScreenCoord(currCell.FieldX, currCell.FieldY, 0));
-							po.ChangePosition(ref path, 2, ChangeType.StartToEnd);
-							po.OnPositionFinish = () => {
-								po.Destroy(2);
+							emitter.ChangePosition(ref path, 2, ChangeType.StartToEnd);
+							emitter.OnPositionFinish = () => {
+								emitter.Destroy(2);
 							};
 							if(!Scene.IsM3End)
 							{
-								po.OnPositionFinish += () => {
+								emitter.OnPositionFinish += () => {
 									currCell.DestroyBrick();
 								};
 							}
@@ -1190,21 +1190,21 @@ public class Match3Effects: Match3Field
 				var currCell = BrickableCell(fX, fY);
 				if(currCell != null)
 				{
-					var po = ParticlesEmitter.Create(Scene.gameObject, "artefact4");
-					if(po != null)
+					var emitter = ParticlesEmitter.Create(Scene.gameObject, "artefact4");
+					if(emitter != null)
 					{
-						po.Depth = GameRoot.ParticleLeyer;
+						emitter.Depth = GameRoot.ParticleLeyer;
 						var path = new List<Vector3>();
 						path.Add(new Vector3(641, 52, 0));
 						path.Add(new Vector3(Randomize.Int(200, 800), Randomize.Int(200, 800), 0));
 						path.Add(CellScreenCoord(currCell.FieldX, currCell.FieldY, 0));
-						po.ChangePosition(ref path, 2, ChangeType.StartToEnd);
-						po.OnPositionFinish = () => {
-							po.Destroy(2);
+						emitter.ChangePosition(ref path, 2, ChangeType.StartToEnd);
+						emitter.OnPositionFinish = () => {
+							emitter.Destroy(2);
 						};
 						if(!Scene.IsM3End)
 						{
-							po.OnPositionFinish += () => {
+							emitter.OnPositionFinish += () => {
 								currCell.DestroyBrick();
 							};
 						}
@@ -1278,16 +1278,16 @@ public class Match3Effects: Match3Field
 	public override void MapPress()
 	{
 		GameRoot.Profiles.Save();
-		var a = AskExitMap.Create(Scene, DynamicScene.CrossSceneEffect.Dark);
-		a.Depth = -10;
+		var window = AskExitMap.Create(Scene, DynamicScene.CrossSceneEffect.Dark);
+		window.Depth = -10;
 	}
 	// нажатие на выход в меню
 	public override void ExitInMenu()
 	{
 		base.ExitInMenu();
 		GameRoot.Profiles.Save();
-		var a = AskExitMenu.Create (Scene, DynamicScene.CrossSceneEffect.Dark);
-		a.Depth = -10;
+		var window = AskExitMenu.Create (Scene, DynamicScene.CrossSceneEffect.Dark);
+		window.Depth = -10;
 	}
 	
     private static Dictionary<string, int> ef = new Dictionary<string, int>();
@@ -1340,10 +1340,10 @@ public class Match3Effects: Match3Field
 	//анимация тряски поля
 	public override void GroundShaking()
 	{
-		List<Vector3> batshake = new List<Vector3>();
+		List<Vector3> shakeOffsets = new List<Vector3>();
 		for(var i = 20; i > 0; i = i -2)
 		{
-			batshake.Add(new Vector3(UnityEngine.Random.insideUnitSphere.x * i + 5, UnityEngine.Random.insideUnitSphere.y * i + 5, 0));
+			shakeOffsets.Add(new Vector3(UnityEngine.Random.insideUnitSphere.x * i + 5, UnityEngine.Random.insideUnitSphere.y * i + 5, 0));
 		}
 		
 		List<Vector3> path = new List<Vector3>();
@@ -1351,14 +1351,14 @@ public class Match3Effects: Match3Field
 		for(int i = 0; i < FieldWidth * FieldHeight; i ++)
 		{
 			path.Clear();
-			path.AddRange(batshake);
-			Vector3 news = this[i].Position;
+			path.AddRange(shakeOffsets);
+			Vector3 cellPosition = this[i].Position;
 			for(int j = 0; j < 10; j++)
 			{
-				path[j] = path[j] + news;
+				path[j] = path[j] + cellPosition;
 			}
-			path.Add(news);
-			path.Add(news);
+			path.Add(cellPosition);
+			path.Add(cellPosition);
 			this[i].ChangePosition(ref path, 8, ChangeType.StartToEnd);
 		}
 	}
