@@ -877,7 +877,7 @@ public class Match3Effects: Match3Field
 			for (int x = 0; x < FieldWidth; x ++)
 			{
 				nowCell = this[index];
-				if(nowCell != null && nowCell != null && nowCell.BackImage != null)
+				if(nowCell != null && nowCell.BackImage != null)
 				{
 					if(!nowCell.IsBorder)
 					{
@@ -1290,7 +1290,6 @@ public class Match3Effects: Match3Field
 		window.Depth = -10;
 	}
 	
-    private static Dictionary<string, int> ef = new Dictionary<string, int>();
 	bool SplashVisible = false;
 	
 	//создать сплеш
@@ -1336,7 +1335,6 @@ public class Match3Effects: Match3Field
 		};
 	}
 
-    private static Dictionary<string, int> ee = new Dictionary<string, int>();
 	//анимация тряски поля
 	public override void GroundShaking()
 	{
