@@ -8,7 +8,7 @@ public class Match3Collapse : Match3Effects
 
     List<Match3Cell> mHelpCells = new List<Match3Cell>();
 
-    private ParticlesEmitter peCell;
+    private ParticlesEmitter mHintParticle;
 
     public Match3Collapse(Match3Scene scene)
         : base(scene)
@@ -25,28 +25,28 @@ public class Match3Collapse : Match3Effects
         {
             for (int i = 1; i < (FieldWidth - 1); i++)
             {
-                var pb = BrickableCell(i, j);
-                if (pb == null || pb.BrickType == 0) continue;
-                if (pb.BrickType == Match3Field.BombType) return true;
-                var m = new M3Node(this, pb, null);
-                if (m.Count > 2)
+                var cell = BrickableCell(i, j);
+                if (cell == null || cell.BrickType == 0) continue;
+                if (cell.BrickType == Match3Field.BombType) return true;
+                var node = new M3Node(this, cell, null);
+                if (node.Count > 2)
                 {
-                    m.GetCellsList(ref mHelpCells);
-                    var flgAll = true;
+                    node.GetCellsList(ref mHelpCells);
+                    var allLocked = true;
                     for (int k = 0; k < mHelpCells.Count; k++)
                     {
-                        flgAll = flgAll && mHelpCells[k].IsLocked;
+                        allLocked = allLocked && mHelpCells[k].IsLocked;
                     }
 
-                    if(flgAll)
+                    if(allLocked)
                     {
                         for (int k = 0; k < mHelpCells.Count; k++)
                         {
-                            Match3Cell pbSel = null;
-                            if (k == 0) pbSel = mHelpCells[k];
-                            if (pbSel != null)
+                            Match3Cell firstCell = null;
+                            if (k == 0) firstCell = mHelpCells[k];
+                            if (firstCell != null)
                                 if(!Scene.IsM3End)
-                                    Match3Cell.DestroyBrick(pbSel);
+                                    Match3Cell.DestroyBrick(firstCell);
                         }
                         if (!Scene.IsM3End)
                         {
@@ -94,42 +94,42 @@ public class Match3Collapse : Match3Effects
 
         DownPanelM3.SkipM3Enabled = !DownPanelM3.SkipM3Enabled;
 
-        Vector3 v0 = Vector3.zero;
-        var list = new List<Vector3>();
+        Vector3 target = Vector3.zero;
+        var path = new List<Vector3>();
         if (mHelpCells.Count > 0 && !CheckForBomb())
         {
-            list.Clear();
-            v0 = Vector3.zero;
-            foreach (var cell in mHelpCells) v0 += cell.transform.position;
-            v0 /= (float)mHelpCells.Count;
+            path.Clear();
+            target = Vector3.zero;
+            foreach (var cell in mHelpCells) target += cell.transform.position;
+            target /= (float)mHelpCells.Count;
 
-            list.Clear();
-            list.Add(new Vector3(908, 134, 0));
-            list.Add((list[0] + v0) / 2.0f);
-            list.Add(v0);
-            peCell = ParticlesEmitter.Create(Scene.gameObject, "hintshinines_flay");
-            peCell.Position = new Vector3(908, 134, 0);
-            peCell.ChangePosition(ref list, 1.0f, ChangeType.StartToEnd);
-            peCell.OnPositionFinish = FinishParticle;
+            path.Clear();
+            path.Add(new Vector3(908, 134, 0));
+            path.Add((path[0] + target) / 2.0f);
+            path.Add(target);
+            mHintParticle = ParticlesEmitter.Create(Scene.gameObject, "hintshinines_flay");
+            mHintParticle.Position = new Vector3(908, 134, 0);
+            mHintParticle.ChangePosition(ref path, 1.0f, ChangeType.StartToEnd);
+            mHintParticle.OnPositionFinish = FinishParticle;
         }
         else if (CheckForBomb())
         {
-            list.Clear();
+            path.Clear();
             if (HintCell != null)
-                v0 = HintCell.Position;
-            list.Add(new Vector3(908, 134, 0));
-            list.Add((list[0] + v0) / 2.0f);
-            list.Add(v0);
-            peCell = ParticlesEmitter.Create(Scene.gameObject, "hintshinines_flay");
-            peCell.Position = new Vector3(908, 134, 0);
-            peCell.ChangePosition(ref list, 1.0f, ChangeType.StartToEnd);
-            peCell.OnPositionFinish = FinishParticle;
+                target = HintCell.Position;
+            path.Add(new Vector3(908, 134, 0));
+            path.Add((path[0] + target) / 2.0f);
+            path.Add(target);
+            mHintParticle = ParticlesEmitter.Create(Scene.gameObject, "hintshinines_flay");
+            mHintParticle.Position = new Vector3(908, 134, 0);
+            mHintParticle.ChangePosition(ref path, 1.0f, ChangeType.StartToEnd);
+            mHintParticle.OnPositionFinish = FinishParticle;
         }
     }
 
     void FinishParticle()
     {
-        peCell.Destroy(2.0f);
+        mHintParticle.Destroy(2.0f);
         if (!IsBomb)
         {
             for (int k = 0; k < mHelpCells.Count; k++)
@@ -206,16 +206,16 @@ public class Match3Collapse : Match3Effects
             }
             else if (Tools.IsMouseMove() || (mSelectedCells.Count == 0))
             {
-                var m = new M3Node(this, mouseOverCell, null);
-                if (m.Count > 2)
+                var node = new M3Node(this, mouseOverCell, null);
+                if (node.Count > 2)
                 {
-                    var list = new List<Match3Cell>();
-                    m.GetCellsList(ref list);
+                    var cells = new List<Match3Cell>();
+                    node.GetCellsList(ref cells);
                     if (mSelectedCells.Count > 0)
                     {
-                        Boolean empty = mSelectedCells.Count == list.Count;
+                        Boolean empty = mSelectedCells.Count == cells.Count;
                         foreach (var cell in mSelectedCells)
-                            if (!list.Contains(cell))
+                            if (!cells.Contains(cell))
                                 empty = false;
                         if (!empty)
                         {
@@ -223,15 +223,15 @@ public class Match3Collapse : Match3Effects
                             mSelectedCells.Clear();
                         }
                         else
-                            list.Clear();
+                            cells.Clear();
                     }
-                    foreach (var cell in list)
+                    foreach (var cell in cells)
                     {
                         cell.Select(false);
                         cell.BrickPlayAnim(ChangeType.StartToEnd);
                     }
 
-                    mSelectedCells.AddRange(list);
+                    mSelectedCells.AddRange(cells);
                 }
                 else
                 {
@@ -290,16 +290,16 @@ public class Match3Collapse : Match3Effects
                 }
                 pos += mSelectedCells[k].Position;
             }
-            var back = Sprite.Create(Scene.gameObject, "Effects", "Number" + score.ToString());
-            if (back != null)
+            var scoreSprite = Sprite.Create(Scene.gameObject, "Effects", "Number" + score.ToString());
+            if (scoreSprite != null)
             {
                 pos /= (float)mSelectedCells.Count;
-                back.Depth = -12.0f;
-                back.Position = new Vector3(pos.x, pos.y, 0.0f);
-                back.ChangePosition(new Vector3(pos.x, pos.y + 50.0f, 0.0f), 1.0f, ChangeType.StartToEnd);
-                back.ChangeColor(new Color(1.0f, 1.0f, 1.0f, 0.0f), 0.25f, 1.0f, ChangeType.StartToEnd);
-                back.Scale = new Vector3(1.3f, 1.3f, 1.0f);
-                back.Destroy(2.1f);
+                scoreSprite.Depth = -12.0f;
+                scoreSprite.Position = new Vector3(pos.x, pos.y, 0.0f);
+                scoreSprite.ChangePosition(new Vector3(pos.x, pos.y + 50.0f, 0.0f), 1.0f, ChangeType.StartToEnd);
+                scoreSprite.ChangeColor(new Color(1.0f, 1.0f, 1.0f, 0.0f), 0.25f, 1.0f, ChangeType.StartToEnd);
+                scoreSprite.Scale = new Vector3(1.3f, 1.3f, 1.0f);
+                scoreSprite.Destroy(2.1f);
             }
             GameRoot.Profiles.Current.ResourcesCount += score;
 

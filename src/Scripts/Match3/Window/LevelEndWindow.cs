@@ -42,12 +42,12 @@ public class LevelEndWindow : Window
     List<Sprite> listSprite = new List<Sprite>();
     List<TextLabel> listText = new List<TextLabel>();
     List<TextLabel> listNameText = new List<TextLabel>();
-    List<int> listint = new List<int>();
+    List<int> listValue = new List<int>();
     List<Ticker> listTicker = new List<Ticker>();
-    List<int> listcount = new List<int>();
+    List<int> listShown = new List<int>();
 
     int CountsFields = 1;
-    int currentInt = 0;
+    int currentRow = 0;
     float skipTime = 0;
     float skipAddTime = 0;
 
@@ -175,7 +175,7 @@ public class LevelEndWindow : Window
             levEndWnd.CountsFields++;
             levEndWnd.listText.Add(levEndWnd.elemTextScore);
             levEndWnd.listNameText.Add(levEndWnd.elemText);
-            levEndWnd.listint.Add(Match3Scene.ElementsCount);
+            levEndWnd.listValue.Add(Match3Scene.ElementsCount);
             levEndWnd.listSprite.Add(levEndWnd.elemSprite);
         }
 
@@ -231,7 +231,7 @@ public class LevelEndWindow : Window
             levEndWnd.CountsFields++;
             levEndWnd.listText.Add(levEndWnd.comboTextScore);
             levEndWnd.listNameText.Add(levEndWnd.comboText);
-            levEndWnd.listint.Add(Match3Scene.ComboCount);
+            levEndWnd.listValue.Add(Match3Scene.ComboCount);
             levEndWnd.listSprite.Add(levEndWnd.combo1Sprite);
         }
 
@@ -279,7 +279,7 @@ public class LevelEndWindow : Window
             levEndWnd.CountsFields++;
             levEndWnd.listText.Add(levEndWnd.goldTextScore);
             levEndWnd.listNameText.Add(levEndWnd.goldText);
-            levEndWnd.listint.Add(Match3Scene.GoldCount);
+            levEndWnd.listValue.Add(Match3Scene.GoldCount);
             levEndWnd.listSprite.Add(levEndWnd.goldSprite);
         }
 
@@ -321,7 +321,7 @@ public class LevelEndWindow : Window
 
             levEndWnd.listText.Add(levEndWnd.artefTextScore);
             levEndWnd.listNameText.Add(levEndWnd.artefText);
-            levEndWnd.listint.Add(Match3Scene.ArtefCount);
+            levEndWnd.listValue.Add(Match3Scene.ArtefCount);
             levEndWnd.listSprite.Add(levEndWnd.artefSprite);
         }
 
@@ -362,7 +362,7 @@ public class LevelEndWindow : Window
              levEndWnd.CountsFields++;
              levEndWnd.listText.Add(levEndWnd.puzzleTextScore);
              levEndWnd.listNameText.Add(levEndWnd.puzzleText);
-             levEndWnd.listint.Add(Match3Scene.PuzzleCount);
+             levEndWnd.listValue.Add(Match3Scene.PuzzleCount);
              levEndWnd.listSprite.Add(levEndWnd.puzzleSprite);
          }
 
@@ -400,7 +400,7 @@ public class LevelEndWindow : Window
 
         levEndWnd.listText.Add(levEndWnd.totalTextScore);
         levEndWnd.listNameText.Add(levEndWnd.totalText);
-        levEndWnd.listint.Add(Match3Scene.TotalCount);
+        levEndWnd.listValue.Add(Match3Scene.TotalCount);
         levEndWnd.listSprite.Add(levEndWnd.totalSprite);
         //бонусы, если за этот раунд они были
         if (Match3Scene.AwardCount > 0)
@@ -438,7 +438,7 @@ public class LevelEndWindow : Window
             levEndWnd.CountsFields++;
             levEndWnd.listText.Add(levEndWnd.awardTextScore);
             levEndWnd.listNameText.Add(levEndWnd.awardText);
-            levEndWnd.listint.Add(Match3Scene.AwardCount);
+            levEndWnd.listValue.Add(Match3Scene.AwardCount);
             levEndWnd.listSprite.Add(levEndWnd.awardSprite);
         }
 
@@ -461,21 +461,21 @@ public class LevelEndWindow : Window
         //заполняем пустой лист
         for (int i = 0; i < levEndWnd.listText.Count; i++)
         {
-            levEndWnd.listcount.Add(0);
+            levEndWnd.listShown.Add(0);
         }        
 
         //в зависимости от полей устанавливаем значения статистики фишек и пазлов
-        int one = 450 / (levEndWnd.CountsFields + 1);
+        int rowStep = 450 / (levEndWnd.CountsFields + 1);
         for (int i = 0; i < levEndWnd.CountsFields; i++)
         {
-            levEndWnd.listText[i].Position = new Vector3(650 - levEndWnd.listint[i].ToString().Length * 7.5f,
-                                                         650 - one * (i + 1),
+            levEndWnd.listText[i].Position = new Vector3(650 - levEndWnd.listValue[i].ToString().Length * 7.5f,
+                                                         650 - rowStep * (i + 1),
                                                          1);
             levEndWnd.listNameText[i].Position = new Vector3(420, 
-                                                             650 - one * (i + 1),
+                                                             650 - rowStep * (i + 1),
                                                              1);
             levEndWnd.listSprite[i].Position = new Vector3(370, 
-                                                             650 - one * (i + 1) - 10,
+                                                             650 - rowStep * (i + 1) - 10,
                                                              1);
         }
 
@@ -496,41 +496,41 @@ public class LevelEndWindow : Window
         return levEndWnd;
     }
 
-    private int AddListCount(int count, int pow)
+    private int AddListCount(int count, int target)
     {
         //если разность меньше 10, то addcount должен быть 1, если разность меньше 100, то addconut = 10, если разность меньше 1000 addcount = 100 и т.д.
         int AddCount = count;
-        if (pow - count <= 10)
+        if (target - count <= 10)
         {
             AddCount++;
             return AddCount;
         }
-        if (pow - count <= 100 && pow - count > 10)
+        if (target - count <= 100 && target - count > 10)
         {
             AddCount += 10;
             return AddCount;
         }
-        if (pow - count <= 1000 && pow - count > 100)
+        if (target - count <= 1000 && target - count > 100)
         {
             AddCount += 100;
             return AddCount;
         }
-        if (pow - count <= 10000 && pow - count > 1000)
+        if (target - count <= 10000 && target - count > 1000)
         {
             AddCount += 1000;
             return AddCount;
         }
-        if (pow - count <= 100 * 1000 && pow - count > 10000)
+        if (target - count <= 100 * 1000 && target - count > 10000)
         {
             AddCount += 10000;
             return AddCount;
         }
-        if (pow - count <= 1000 * 1000 && pow - count > 100 * 1000)
+        if (target - count <= 1000 * 1000 && target - count > 100 * 1000)
         {
             AddCount += 100 * 1000;
             return AddCount;
         }
-        if (pow - count <= 10000 * 1000 && pow - count > 1000 * 1000)
+        if (target - count <= 10000 * 1000 && target - count > 1000 * 1000)
         {
             AddCount += 1000 * 1000;
             return AddCount;
@@ -546,16 +546,16 @@ public class LevelEndWindow : Window
     {
         if (skipTime >= 0.2f)
         {
-            for (int i = 0; i < listcount.Count; i++)
+            for (int i = 0; i < listShown.Count; i++)
             {
-                if (currentInt == i && listcount[i] <= listint[i])
+                if (currentRow == i && listShown[i] <= listValue[i])
                 {
-                    listText[i].Text = listcount[i].ToString();
-                    if (listcount[i] == listint[i])
+                    listText[i].Text = listShown[i].ToString();
+                    if (listShown[i] == listValue[i])
                     {
-                        currentInt++;
-                            GameRoot.SoundSystem.PlaySound("statistic" + currentInt.ToString());
-                        if (currentInt == listcount.Count)
+                        currentRow++;
+                            GameRoot.SoundSystem.PlaySound("statistic" + currentRow.ToString());
+                        if (currentRow == listShown.Count)
                         {
                             GetButton("OkButton").Visible = true;
                             GetButton("OkButton").Enabled = true;
@@ -566,7 +566,7 @@ public class LevelEndWindow : Window
                         skipAddTime += Time.deltaTime;
                         if (skipAddTime > 0.015f)
                         {
-                            listcount[i] = AddListCount(listcount[i], listint[i]);
+                            listShown[i] = AddListCount(listShown[i], listValue[i]);
                             skipAddTime = 0;
                         }
                         GetButton("OkButton").Visible = true;

@@ -15,11 +15,11 @@ public class LevelEndM3Window : Window
 	{
 		
 		
-		GameObject Obj = new GameObject();
-		LevelEndM3Window levEndM3Wnd = Obj.AddComponent<LevelEndM3Window>();
+		GameObject go = new GameObject();
+		LevelEndM3Window levEndM3Wnd = go.AddComponent<LevelEndM3Window>();
 		if (!levEndM3Wnd.Initialize(callScene, null, "Panels/levelM3end_scene", effect, true)){
 			Logger.Message("Error create level end M3 window.");
-			Object.DestroyImmediate(Obj);
+			Object.DestroyImmediate(go);
 			return null;
 		}
 		

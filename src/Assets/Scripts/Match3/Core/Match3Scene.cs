@@ -30,7 +30,7 @@ public class Match3Scene : DynamicScene
 	public bool[] artefactBuy = new bool[5];
 	public bool IsShipEnabled = true;
 
-	private Match3Cell[] m3Array;
+	private Match3Cell[] tornadoCells;
 	private List<Match3Cell> up2Artefact = new List<Match3Cell>();
 	private List<Match3Cell> down2Artefact = new List<Match3Cell>();
 	private List<Sprite> up2Beam = new List<Sprite>();
@@ -259,22 +259,22 @@ public class Match3Scene : DynamicScene
 				Match3Cell cell = mField.MouseOverCell(false);
 				if (cell != null)
 				{
-					m3Array = new Match3Cell[5];
-					m3Array[0] = mField.Cell(cell.FieldX,cell.FieldY);
-					m3Array[1] = mField.Cell(cell.FieldX-1,cell.FieldY);
-					m3Array[2] = mField.Cell(cell.FieldX+1,cell.FieldY);
-					m3Array[3] = mField.Cell(cell.FieldX,cell.FieldY-1);
-					m3Array[4] = mField.Cell(cell.FieldX,cell.FieldY+1);
+					tornadoCells = new Match3Cell[5];
+					tornadoCells[0] = mField.Cell(cell.FieldX,cell.FieldY);
+					tornadoCells[1] = mField.Cell(cell.FieldX-1,cell.FieldY);
+					tornadoCells[2] = mField.Cell(cell.FieldX+1,cell.FieldY);
+					tornadoCells[3] = mField.Cell(cell.FieldX,cell.FieldY-1);
+					tornadoCells[4] = mField.Cell(cell.FieldX,cell.FieldY+1);
                     GameRoot.SoundSystem.PlaySound("Tornado");
 
                     if (!IsM3End)
                     {
                     	for (int i = 0; i < 5; i++)
                     	{
-                    		if (m3Array[i] == null) { continue; }
-                    		var Particle = ParticlesEmitter.Create(gameObject, "destroy");
-                    		if (Particle != null) { Particle.transform.position = mField.CellScreenCoord(m3Array[i].FieldX, m3Array[i].FieldY, GameRoot.ParticleLeyer); }
-                    		if (!IsM3End) { m3Array[i].DestroyBrick(); }
+                    		if (tornadoCells[i] == null) { continue; }
+                    		var particle = ParticlesEmitter.Create(gameObject, "destroy");
+                    		if (particle != null) { particle.transform.position = mField.CellScreenCoord(tornadoCells[i].FieldX, tornadoCells[i].FieldY, GameRoot.ParticleLeyer); }
+                    		if (!IsM3End) { tornadoCells[i].DestroyBrick(); }
                     	}
 
                         if (!IsM3End)
@@ -304,31 +304,31 @@ public class Match3Scene : DynamicScene
 				{
 					if (Input.GetMouseButtonDown(0))
 					{
-						Match3Cell m;
-						for (int x = cell.FieldY; x >= 0; x--)
+						Match3Cell beamCell;
+						for (int y = cell.FieldY; y >= 0; y--)
 						{
-							m = Field.Cell(cell.FieldX, x);
-							if (m != null && m.BrickType>0) {up2Artefact.Add(m);
-                                Sprite b = Sprite.Create(gameObject, Field.ElementsSet, "Beam");
-                                Vector3 bv = m.Position;
-                                bv.y += Match3Field.ElementsHeight;
-                                b.Position = bv;
-                                b.Depth = -5;
-                                b.Play(ChangeType.StartToEnd);
+							beamCell = Field.Cell(cell.FieldX, y);
+							if (beamCell != null && beamCell.BrickType>0) {up2Artefact.Add(beamCell);
+                                Sprite beam = Sprite.Create(gameObject, Field.ElementsSet, "Beam");
+                                Vector3 beamPosition = beamCell.Position;
+                                beamPosition.y += Match3Field.ElementsHeight;
+                                beam.Position = beamPosition;
+                                beam.Depth = -5;
+                                beam.Play(ChangeType.StartToEnd);
 							} 
 						}
 						for (int y = cell.FieldY+1; y < Field.FieldHeight; y++)
 						{
-							m = Field.Cell(cell.FieldX, y);
-							if (m != null && m.BrickType > 0)
+							beamCell = Field.Cell(cell.FieldX, y);
+							if (beamCell != null && beamCell.BrickType > 0)
                             {
-							    down2Artefact.Add(m);
-                                Sprite b = Sprite.Create(gameObject, Field.ElementsSet, "Beam");
-                                Vector3 bv = m.Position;
-                                bv.y += Match3Field.ElementsHeight;
-                                b.Position = bv;
-                                b.Depth = -5;
-                                b.Play(ChangeType.StartToEnd);
+							    down2Artefact.Add(beamCell);
+                                Sprite beam = Sprite.Create(gameObject, Field.ElementsSet, "Beam");
+                                Vector3 beamPosition = beamCell.Position;
+                                beamPosition.y += Match3Field.ElementsHeight;
+                                beam.Position = beamPosition;
+                                beam.Depth = -5;
+                                beam.Play(ChangeType.StartToEnd);
                             } 
 						}
                         GameRoot.SoundSystem.PlaySound("Molnia");
