@@ -179,9 +179,9 @@ public class Match3Effects: Match3Field
 				if (x > 0 && y > 0)
 				{
 					int prevXIndex = CellIndex (x - 1, y);
-					int prevYIndex = CellIndex (x - 1, y - 1);
-					int prevXNextYIndex = CellIndex (x, y - 1);
-					if (!this [prevXIndex].IsBorder && !this [prevYIndex].IsBorder && !this [prevXNextYIndex].IsBorder)
+					int prevXPrevYIndex = CellIndex (x - 1, y - 1);
+					int prevYIndex = CellIndex (x, y - 1);
+					if (!this [prevXIndex].IsBorder && !this [prevXPrevYIndex].IsBorder && !this [prevYIndex].IsBorder)
 					{
 						p.BackImage = Sprite.Create (p.gameObject, ElementsSet, "Border3");
 						p.BackImage.Angles = new Vector3(0, 0, 270);
@@ -192,8 +192,8 @@ public class Match3Effects: Match3Field
 				{
 					int nextXIndex = CellIndex (x + 1, y);
 					int nextXPrevYIndex = CellIndex (x + 1, y - 1);
-					int prevXNextYIndex = CellIndex (x, y - 1);
-					if (!this [nextXIndex].IsBorder && !this [nextXPrevYIndex].IsBorder && !this [prevXNextYIndex].IsBorder)
+					int prevYIndex = CellIndex (x, y - 1);
+					if (!this [nextXIndex].IsBorder && !this [nextXPrevYIndex].IsBorder && !this [prevYIndex].IsBorder)
 					{
 						p.BackImage = Sprite.Create (p.gameObject, ElementsSet, "Border3");
 						p.BackImage.Angles = new Vector3(0, 0, 180);
@@ -203,9 +203,9 @@ public class Match3Effects: Match3Field
 				if (x < FieldWidth - 1 && y < FieldHeight - 1)
 				{
 					int nextXIndex = CellIndex (x + 1, y);
-					int nextXPrevYIndex = CellIndex (x + 1, y + 1);
-					int prevXNextYIndex = CellIndex (x, y + 1);
-					if (!this [nextXIndex].IsBorder && !this [nextXPrevYIndex].IsBorder && !this [prevXNextYIndex].IsBorder)
+					int nextXNextYIndex = CellIndex (x + 1, y + 1);
+					int nextYIndex = CellIndex (x, y + 1);
+					if (!this [nextXIndex].IsBorder && !this [nextXNextYIndex].IsBorder && !this [nextYIndex].IsBorder)
 					{
 						p.BackImage = Sprite.Create (p.gameObject, ElementsSet, "Border3");
 						p.BackImage.Angles = new Vector3(0, 0, 90);
