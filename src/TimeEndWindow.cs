@@ -11,7 +11,7 @@ public class TimeEndWindow : Window
 	public static TimeEndWindow Create(DynamicScene callScene, DynamicScene.CrossSceneEffect effect)
 	{
 		GameObject		node = new GameObject();
-		TimeEndWindow	win  = node.AddComponent<TimeEndWindow>() as TimeEndWindow;
+		TimeEndWindow	win  = node.AddComponent<TimeEndWindow>();
 		if (!win.Initialize(callScene, null, "Panels/timeend_scene", effect, true))
 		{
 			Logger.Message("Error create enter profile name window.");

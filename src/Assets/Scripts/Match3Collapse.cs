@@ -101,7 +101,7 @@ public class Match3Collapse : Match3Effects
             path.Clear();
             target = Vector3.zero;
             foreach (var cell in mHelpCells) target += cell.transform.position;
-            target /= (float)mHelpCells.Count;
+            target /= mHelpCells.Count;
 
             path.Clear();
             path.Add(new Vector3(908, 134, 0));
@@ -293,7 +293,7 @@ public class Match3Collapse : Match3Effects
             var scoreSprite = Sprite.Create(Scene.gameObject, "Effects", "Number" + score.ToString());
             if (scoreSprite != null)
             {
-                pos /= (float)mSelectedCells.Count;
+                pos /= mSelectedCells.Count;
                 scoreSprite.Depth = -12.0f;
                 scoreSprite.Position = new Vector3(pos.x, pos.y, 0.0f);
                 scoreSprite.ChangePosition(new Vector3(pos.x, pos.y + 50.0f, 0.0f), 1.0f, ChangeType.StartToEnd);

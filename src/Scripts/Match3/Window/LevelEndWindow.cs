@@ -105,8 +105,7 @@ public class LevelEndWindow : Window
         if( field == null)
         {
             levEndWnd.Element = "Elements";
-            int elem = GameRoot.Profiles.Current.Chapter % 3;
-            switch (elem)
+            switch (GameRoot.Profiles.Current.Chapter % 3)
             {
                 case 0:
                     {

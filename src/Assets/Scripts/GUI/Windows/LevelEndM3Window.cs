@@ -48,7 +48,6 @@ public class LevelEndM3Window : Window
 		
 		
 		
-		string s_earn = GameRoot.Texts.GetString(913);
 		
 		
 		levEndM3Wnd.GetButton("OkButton").TextColorTrue = new Color(1.0f, 0.9019608f, 0.0f, 1.0f);	

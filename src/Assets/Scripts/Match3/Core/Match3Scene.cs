@@ -385,7 +385,7 @@ public class Match3Scene : DynamicScene
 	{
 		if (cell != null && cell.Brick != null)
 		{
-			cell.Brick.ChangePosition(new Vector3(cell.Brick.Position.x, cell.Brick.Position.y + 15, cell.Brick.Position.z), 0.15f, ChangeType.PingPong);;
+			cell.Brick.ChangePosition(new Vector3(cell.Brick.Position.x, cell.Brick.Position.y + 15, cell.Brick.Position.z), 0.15f, ChangeType.PingPong);
 		}
 	}
 
