@@ -477,7 +477,7 @@ public class Match3Scene : DynamicScene
 		{
 			if (GameRoot.Profiles.Current.ResourcesCount >= 500000 && TrophyRoom.AddTrophy(1)) { AwardCount++; return; }
 			if (GameRoot.Profiles.Current.ResourcesCount >= 250000 && GameRoot.Profiles.Current.IsTimeMode && TrophyRoom.AddTrophy(2)) { AwardCount++; return; }
-			if (Field.OnSceneCrashCount < 10 && gameplay == 1 && TrophyRoom.AddTrophy(9)) { AwardCount++; return; }
+			if (Field.OnSceneCrashCount < 10 && gameplay == Gameplay.M3F_LOCKS && TrophyRoom.AddTrophy(9)) { AwardCount++; return; }
 			if (Field.OnSceneCrashCount < 10 && gameplay == 2 && TrophyRoom.AddTrophy(10)) { AwardCount++; return; }
 			if (!Field.HintUsage && Field.PathEnabled && GameRoot.Profiles.Current.Level>3 && TrophyRoom.AddTrophy(11)) { AwardCount++; return; }
 		}
@@ -489,7 +489,7 @@ public class Match3Scene : DynamicScene
 		if (node.Name=="Field")
 		{
 			gameplay = Tools.GetAttributeInt(node, "Gameplay");
-			if (gameplay == 1)
+			if (gameplay == Gameplay.M3F_LOCKS)
 			{
 				mField = new Match3Threes(this);
 			}
