@@ -179,9 +179,9 @@ public class Match3Effects: Match3Field
 				if (x > 0 && y > 0)
 				{
 					int prevXIndex = CellIndex (x - 1, y);
-					int prevYIndex = CellIndex (x - 1, y - 1);
-					int prevXNextYIndex = CellIndex (x, y - 1);
-					if (!this [prevXIndex].IsBorder && !this [prevYIndex].IsBorder && !this [prevXNextYIndex].IsBorder)
+					int prevXPrevYIndex = CellIndex (x - 1, y - 1);
+					int prevYIndex = CellIndex (x, y - 1);
+					if (!this [prevXIndex].IsBorder && !this [prevXPrevYIndex].IsBorder && !this [prevYIndex].IsBorder)
 					{
 						p.BackImage = Sprite.Create (p.gameObject, ElementsSet, "Border3");
 						p.BackImage.Angles = new Vector3(0, 0, 270);
@@ -192,8 +192,8 @@ public class Match3Effects: Match3Field
 				{
 					int nextXIndex = CellIndex (x + 1, y);
 					int nextXPrevYIndex = CellIndex (x + 1, y - 1);
-					int prevXNextYIndex = CellIndex (x, y - 1);
-					if (!this [nextXIndex].IsBorder && !this [nextXPrevYIndex].IsBorder && !this [prevXNextYIndex].IsBorder)
+					int prevYIndex = CellIndex (x, y - 1);
+					if (!this [nextXIndex].IsBorder && !this [nextXPrevYIndex].IsBorder && !this [prevYIndex].IsBorder)
 					{
 						p.BackImage = Sprite.Create (p.gameObject, ElementsSet, "Border3");
 						p.BackImage.Angles = new Vector3(0, 0, 180);
@@ -203,9 +203,9 @@ public class Match3Effects: Match3Field
 				if (x < FieldWidth - 1 && y < FieldHeight - 1)
 				{
 					int nextXIndex = CellIndex (x + 1, y);
-					int nextXPrevYIndex = CellIndex (x + 1, y + 1);
-					int prevXNextYIndex = CellIndex (x, y + 1);
-					if (!this [nextXIndex].IsBorder && !this [nextXPrevYIndex].IsBorder && !this [prevXNextYIndex].IsBorder)
+					int nextXNextYIndex = CellIndex (x + 1, y + 1);
+					int nextYIndex = CellIndex (x, y + 1);
+					if (!this [nextXIndex].IsBorder && !this [nextXNextYIndex].IsBorder && !this [nextYIndex].IsBorder)
 					{
 						p.BackImage = Sprite.Create (p.gameObject, ElementsSet, "Border3");
 						p.BackImage.Angles = new Vector3(0, 0, 90);
@@ -877,7 +877,7 @@ public class Match3Effects: Match3Field
 			for (int x = 0; x < FieldWidth; x ++)
 			{
 				nowCell = this[index];
-				if(nowCell != null && nowCell != null && nowCell.BackImage != null)
+				if(nowCell != null && nowCell.BackImage != null)
 				{
 					if(!nowCell.IsBorder)
 					{
@@ -1143,21 +1143,21 @@ public class Match3Effects: Match3Field
    					var currCell = BrickableCell(fX, fY);
 					if(currCell != null)
 					{
-						var po = ParticlesEmitter.Create(Scene.gameObject, "artefact3");
-						if(po != null)
+						var emitter = ParticlesEmitter.Create(Scene.gameObject, "artefact3");
+						if(emitter != null)
 						{
-							po.Depth = GameRoot.ParticleLeyer;
+							emitter.Depth = GameRoot.ParticleLeyer;
 							var path = new List<Vector3>();
 							path.Add(new Vector3(523, 52, 0));
 							path.Add(new Vector3(Randomize.Int(200, 800), Randomize.Int(200, 800), 0));
 							path.Add(CellScreenCoord(currCell.FieldX, currCell.FieldY, 0));
-							po.ChangePosition(ref path, 2, ChangeType.StartToEnd);
-							po.OnPositionFinish = () => {
-								po.Destroy(2);
+							emitter.ChangePosition(ref path, 2, ChangeType.StartToEnd);
+							emitter.OnPositionFinish = () => {
+								emitter.Destroy(2);
 							};
 							if(!Scene.IsM3End)
 							{
-								po.OnPositionFinish += () => {
+								emitter.OnPositionFinish += () => {
 									currCell.DestroyBrick();
 								};
 							}
@@ -1190,21 +1190,21 @@ public class Match3Effects: Match3Field
 				var currCell = BrickableCell(fX, fY);
 				if(currCell != null)
 				{
-					var po = ParticlesEmitter.Create(Scene.gameObject, "artefact4");
-					if(po != null)
+					var emitter = ParticlesEmitter.Create(Scene.gameObject, "artefact4");
+					if(emitter != null)
 					{
-						po.Depth = GameRoot.ParticleLeyer;
+						emitter.Depth = GameRoot.ParticleLeyer;
 						var path = new List<Vector3>();
 						path.Add(new Vector3(641, 52, 0));
 						path.Add(new Vector3(Randomize.Int(200, 800), Randomize.Int(200, 800), 0));
 						path.Add(CellScreenCoord(currCell.FieldX, currCell.FieldY, 0));
-						po.ChangePosition(ref path, 2, ChangeType.StartToEnd);
-						po.OnPositionFinish = () => {
-							po.Destroy(2);
+						emitter.ChangePosition(ref path, 2, ChangeType.StartToEnd);
+						emitter.OnPositionFinish = () => {
+							emitter.Destroy(2);
 						};
 						if(!Scene.IsM3End)
 						{
-							po.OnPositionFinish += () => {
+							emitter.OnPositionFinish += () => {
 								currCell.DestroyBrick();
 							};
 						}
@@ -1278,19 +1278,18 @@ public class Match3Effects: Match3Field
 	public override void MapPress()
 	{
 		GameRoot.Profiles.Save();
-		var a = AskExitMap.Create(Scene, DynamicScene.CrossSceneEffect.Dark);
-		a.Depth = -10;
+		var window = AskExitMap.Create(Scene, DynamicScene.CrossSceneEffect.Dark);
+		window.Depth = -10;
 	}
 	// нажатие на выход в меню
 	public override void ExitInMenu()
 	{
 		base.ExitInMenu();
 		GameRoot.Profiles.Save();
-		var a = AskExitMenu.Create (Scene, DynamicScene.CrossSceneEffect.Dark);
-		a.Depth = -10;
+		var window = AskExitMenu.Create (Scene, DynamicScene.CrossSceneEffect.Dark);
+		window.Depth = -10;
 	}
 	
-    private static Dictionary<string, int> ef = new Dictionary<string, int>();
 	bool SplashVisible = false;
 	
 	//создать сплеш
@@ -1336,14 +1335,13 @@ public class Match3Effects: Match3Field
 		};
 	}
 
-    private static Dictionary<string, int> ee = new Dictionary<string, int>();
 	//анимация тряски поля
 	public override void GroundShaking()
 	{
-		List<Vector3> batshake = new List<Vector3>();
+		List<Vector3> shakeOffsets = new List<Vector3>();
 		for(var i = 20; i > 0; i = i -2)
 		{
-			batshake.Add(new Vector3(UnityEngine.Random.insideUnitSphere.x * i + 5, UnityEngine.Random.insideUnitSphere.y * i + 5, 0));
+			shakeOffsets.Add(new Vector3(UnityEngine.Random.insideUnitSphere.x * i + 5, UnityEngine.Random.insideUnitSphere.y * i + 5, 0));
 		}
 		
 		List<Vector3> path = new List<Vector3>();
@@ -1351,14 +1349,14 @@ public class Match3Effects: Match3Field
 		for(int i = 0; i < FieldWidth * FieldHeight; i ++)
 		{
 			path.Clear();
-			path.AddRange(batshake);
-			Vector3 news = this[i].Position;
+			path.AddRange(shakeOffsets);
+			Vector3 cellPosition = this[i].Position;
 			for(int j = 0; j < 10; j++)
 			{
-				path[j] = path[j] + news;
+				path[j] = path[j] + cellPosition;
 			}
-			path.Add(news);
-			path.Add(news);
+			path.Add(cellPosition);
+			path.Add(cellPosition);
 			this[i].ChangePosition(ref path, 8, ChangeType.StartToEnd);
 		}
 	}
