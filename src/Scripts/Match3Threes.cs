@@ -7,7 +7,7 @@ public class Match3Threes : Match3Effects
     private Match3Cell SelectedPrimary;
     private Match3Cell SelectedSecondary;    
     private Match3Cell mMouseOverCell;
-    private Vector3 pos = new Vector3(0, 0, 0);
+    private Vector3 mHintPosition = new Vector3(0, 0, 0);
 
     private static Vector3 posHelp = new Vector3(0, 0, 0);
 
@@ -17,7 +17,7 @@ public class Match3Threes : Match3Effects
     private bool IsVerticalHint;
     private int switchHint;
     private float timeDestr;
-    private bool fal;
+    private bool mArtefactClickPause;
 
     #region IsDownPanel
 
@@ -47,7 +47,7 @@ public class Match3Threes : Match3Effects
     /// Проверка на комбинации. Нашлась хотя бы одна - возвращается true.
     /// </summary>
     /// <returns></returns>
-    public bool checkCombination()
+    public bool CheckCombination()
     {
         for (int loopY = 1; loopY < FieldHeight - 1; loopY++)
         {
@@ -102,28 +102,28 @@ public class Match3Threes : Match3Effects
 
         if (helpCell != null && dstCell != null && ThreeTestSwapCombination(helpCell, dstCell))
         {
-            pos = helpCell.Position + (dstCell.Position - helpCell.Position);
+            mHintPosition = helpCell.Position + (dstCell.Position - helpCell.Position);
 
             switch (switchHint)
             {
                 case 1:
-                    pos = new Vector3(pos.x, pos.y + Match3Field.ElementsHeight * 0.5f, 1);
+                    mHintPosition = new Vector3(mHintPosition.x, mHintPosition.y + Match3Field.ElementsHeight * 0.5f, 1);
                     break;
                 case 2:
-                    pos = new Vector3(pos.x, pos.y - Match3Field.ElementsHeight * 0.5f, 1);
+                    mHintPosition = new Vector3(mHintPosition.x, mHintPosition.y - Match3Field.ElementsHeight * 0.5f, 1);
                     break;
                 case 3:
-                    pos = new Vector3(pos.x - Match3Field.ElementsWidth * 0.5f, pos.y, 1);
+                    mHintPosition = new Vector3(mHintPosition.x - Match3Field.ElementsWidth * 0.5f, mHintPosition.y, 1);
                     break;
                 case 4:
-                    pos = new Vector3(pos.x + Match3Field.ElementsWidth * 0.5f, pos.y, 1);
+                    mHintPosition = new Vector3(mHintPosition.x + Match3Field.ElementsWidth * 0.5f, mHintPosition.y, 1);
                     break;
             }
         }
 
         if (dstCell == null || helpCell == null)
         {
-            pos = new Vector3(908f, 134f, 0);
+            mHintPosition = new Vector3(908f, 134f, 0);
 
             //если нет комбинаций            
             DestroyRandom(20);
@@ -137,18 +137,18 @@ public class Match3Threes : Match3Effects
         {
             if (mCells[loop].BrickType == Match3Field.BombType)
             {
-                pos = mCells[loop].Position;
+                mHintPosition = mCells[loop].Position;
                 this.PresentBomb = true;
             }
         }
 
         //рассчитываем к какой ячейки идет частица
-        timeCalc = 0.8f * (Mathf.Abs(908f - pos.x) + Mathf.Abs(134f - pos.y)) / 1000.0f;
+        timeCalc = 0.8f * (Mathf.Abs(908f - mHintPosition.x) + Mathf.Abs(134f - mHintPosition.y)) / 1000.0f;
 
         if (dstCell != null && helpCell != null)
         {
             points.Add(new Vector3(908f, 134f, 0));
-            points.Add(pos);
+            points.Add(mHintPosition);
 
             particle.ChangePosition(ref points, timeCalc, ChangeType.StartToEnd).OnFinish += delegate()
             {
@@ -265,18 +265,18 @@ public class Match3Threes : Match3Effects
             //проверяем того как повернут хелпер
             if (IsVerticalHint)
             {
-                ShowHelperSparks(pos, new Vector2(24f, 48f));
+                ShowHelperSparks(mHintPosition, new Vector2(24f, 48f));
             }
             else
             {
-                ShowHelperSparks(pos, new Vector2(48f, 24f));
+                ShowHelperSparks(mHintPosition, new Vector2(48f, 24f));
             }
            
         }
         else
         {
             //если бомба
-            ShowHelperSparks(pos, new Vector2(24f, 24f));
+            ShowHelperSparks(mHintPosition, new Vector2(24f, 24f));
             PresentBomb = false;
         }
 
@@ -293,19 +293,19 @@ public class Match3Threes : Match3Effects
         // создаем процесс подправки, чтобы корректно работал клик, при выделении бомб
         if (GameRoot.CursorName.Contains("Art") && Input.GetMouseButton(0))
         {
-            fal = true;
+            mArtefactClickPause = true;
             TimeBomb.Create(GameRoot.Instance.gameObject, 0.3f).OnTime += delegate()
             {
-                fal = false;
+                mArtefactClickPause = false;
             };
         }
 
-        if (fal)
+        if (mArtefactClickPause)
         {
             return;
         }
 
-        if (!this.fal)
+        if (!this.mArtefactClickPause)
         {
             this.CavingCells();
         }
@@ -334,7 +334,7 @@ public class Match3Threes : Match3Effects
 
         if (!this.PresBomb)
         {
-            if (!checkCombination() && timeDestr >= 0.1f)
+            if (!CheckCombination() && timeDestr >= 0.1f)
             {
                 timeDestr = 0;
 
