@@ -130,7 +130,7 @@ public class Match3Threes : Match3Effects
 
         }
 
-        List<UnityEngine.Vector3> points = new List<UnityEngine.Vector3>();
+        List<Vector3> points = new List<Vector3>();
 
 
         for (int loop = 0; loop < mCells.Length; loop++)
@@ -305,10 +305,7 @@ public class Match3Threes : Match3Effects
             return;
         }
 
-        if (!this.mArtefactClickPause)
-        {
-            this.CavingCells();
-        }
+        this.CavingCells();
 
 
         // чтение состояния и уничтожение кристалов
@@ -327,8 +324,7 @@ public class Match3Threes : Match3Effects
         this.AddBricks();
 
         // Определяем под курсором ли кристалл или нет.
-        Match3Cell cell = null;        
-        cell = this.MouseOverCell(true);
+        Match3Cell cell = this.MouseOverCell(true);
         
         this.timeDestr += Time.deltaTime;
 
@@ -459,9 +455,9 @@ public class Match3Threes : Match3Effects
                     {
                         // подправка преемещение.
 
-                        if (this.SelectedPrimary != null && !(cell == null))
+                        if (this.SelectedPrimary != null && cell != null)
                         {
-                            if (this.SelectedPrimary.Brick != null && !(cell.Brick == null))
+                            if (this.SelectedPrimary.Brick != null && cell.Brick != null)
                             {
                                 if (this.SelectedPrimary.Position.x == this.SelectedPrimary.Brick.Position.x)
                                 {
@@ -548,7 +544,7 @@ public class Match3Threes : Match3Effects
                         }
                         else
                         {
-                            if(this.SelectedPrimary != null && !(cell == null) && !(this.SelectedPrimary.Brick == null) && !(cell.Brick == null))
+                            if(this.SelectedPrimary != null && cell != null && this.SelectedPrimary.Brick != null && cell.Brick != null)
                             {
                                 if (this.SelectedPrimary.Position.x == this.SelectedPrimary.Brick.Position.x)
                                 {
@@ -706,8 +702,6 @@ public class Match3Threes : Match3Effects
             this.SelectedSecondary = null;
 
         }
-
-        cell = null;
     }
     #endregion
 }
