@@ -52,42 +52,42 @@ public class M3Node
 
         try
         {
-            Match3Cell cellTmp;
+            Match3Cell neighbour;
 
-            cellTmp = field.BrickableCell(this.Cell.FieldX, this.Cell.FieldY - 1);            
-            if (cellTmp != null)
+            neighbour = field.BrickableCell(this.Cell.FieldX, this.Cell.FieldY - 1);            
+            if (neighbour != null)
             {
-                this.up = new M3Node(field, cellTmp, this);
+                this.up = new M3Node(field, neighbour, this);
                 if (this.up.Cell == null)
                 {
                     this.up = null;
                 }
             }
 
-            cellTmp = field.BrickableCell(this.Cell.FieldX - 1, this.Cell.FieldY);            
-            if (cellTmp != null)
+            neighbour = field.BrickableCell(this.Cell.FieldX - 1, this.Cell.FieldY);            
+            if (neighbour != null)
             {                
-                this.left = new M3Node(field, cellTmp, this);
+                this.left = new M3Node(field, neighbour, this);
                 if (this.left.Cell == null)
                 {
                     this.left = null;
                 }
             }
 
-            cellTmp = field.BrickableCell(this.Cell.FieldX + 1, this.Cell.FieldY);            
-            if (cellTmp != null)
+            neighbour = field.BrickableCell(this.Cell.FieldX + 1, this.Cell.FieldY);            
+            if (neighbour != null)
             {                
-                this.right = new M3Node(field, cellTmp, this);
+                this.right = new M3Node(field, neighbour, this);
                 if (this.right.Cell == null)
                 {
                     this.right = null;
                 }
             }
 
-            cellTmp = field.BrickableCell(this.Cell.FieldX, (this.Cell.FieldY + 1));            
-            if (cellTmp != null)
+            neighbour = field.BrickableCell(this.Cell.FieldX, (this.Cell.FieldY + 1));            
+            if (neighbour != null)
             {
-                this.down = new M3Node(field, cellTmp, this);
+                this.down = new M3Node(field, neighbour, this);
                 if (this.down.Cell == null)
                 {
                     this.down = null;
@@ -209,7 +209,7 @@ public class M3PathNode
     private M3PathNode right;
     private M3PathNode down;
 
-    public M3PathNode(Match3Field field, Match3Cell cell, M3PathNode prent)
+    public M3PathNode(Match3Field field, Match3Cell cell, M3PathNode parent)
     {
         if (field == null || (cell == null) || (this.Cell != null))
         {
@@ -221,14 +221,14 @@ public class M3PathNode
             return;
         }        
 
-        if (prent != null)
+        if (parent != null)
         {
-            if (prent.Cell == null)
+            if (parent.Cell == null)
             {
                 return;
             }
             
-            this.Parent = prent;
+            this.Parent = parent;
 
             if (!this.CheckCell(cell))
             {
@@ -447,14 +447,14 @@ public class Match3Path : MonoBehaviour
         }
     }
 
-    public bool Generate(Match3Cell startCells,Match3Field field)
+    public bool Generate(Match3Cell startCell,Match3Field field)
     {
         mField = field;
 
         Logger.Message("Generate path nodes");
 
         // строим цепочку клеток
-        this.CurrentNode = new M3PathNode(field, startCells, null);
+        this.CurrentNode = new M3PathNode(field, startCell, null);
         if (this.CurrentNode == null)
         {
             return false;
