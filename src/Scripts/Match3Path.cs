@@ -443,7 +443,7 @@ public class Match3Path : MonoBehaviour
         }
         set
         {
-            this.mCharacter = value;;
+            this.mCharacter = value;
         }
     }
 
