@@ -306,29 +306,29 @@ public class Match3Field
 
 	public bool ThreesDestroy()
 	{
-		List<Match3Cell> mToDeleteCell = new List<Match3Cell>();
+		List<Match3Cell> toDeleteCells = new List<Match3Cell>();
 		for(int i = 1; i < FieldHeight-1; i++) {
-			FindThreeX(i, ref mToDeleteCell);
+			FindThreeX(i, ref toDeleteCells);
 		}
 		for(int i = 1; i < FieldWidth-1; i++) {
-			FindThreeY(i, ref mToDeleteCell);
+			FindThreeY(i, ref toDeleteCells);
 		}
-		if(mToDeleteCell.Count == 0) {
+		if(toDeleteCells.Count == 0) {
 			return false;
 		}
 		int count = 10;
 		string fireEffect = string.Empty;
-		if(mToDeleteCell.Count < 4) {
+		if(toDeleteCells.Count < 4) {
 			count = 10;
 			fireEffect = "FireExpl1";
 			GameRoot.SoundSystem.PlaySound("brick_destroy");
 		} else {
 			CrashCount++;
 			GameRoot.SoundSystem.PlaySound("many_brick_destroy");
-			if(mToDeleteCell.Count < 6) {
+			if(toDeleteCells.Count < 6) {
 				count = 20;
 				fireEffect = "FireExpl2";
-			} else if(mToDeleteCell.Count < 10) {
+			} else if(toDeleteCells.Count < 10) {
 				count = 50;
 				fireEffect = "FireExpl3";
 			} else {
@@ -340,34 +340,34 @@ public class Match3Field
 		Vector3 pos = Vector3.zero;
         if (!Scene.IsM3End)
         {
-            for (int i = 0; i < mToDeleteCell.Count; i++)
+            for (int i = 0; i < toDeleteCells.Count; i++)
             {
-                if (!mToDeleteCell[i].IsLocked)
+                if (!toDeleteCells[i].IsLocked)
                 {
-                    mToDeleteCell[i].IsFall = true;
-                    Sprite effect = Sprite.Create(mToDeleteCell[i].gameObject, ElementsSet, fireEffect);
-                    if (Match3Scene.ComboCount < mToDeleteCell.Count)
+                    toDeleteCells[i].IsFall = true;
+                    Sprite effect = Sprite.Create(toDeleteCells[i].gameObject, ElementsSet, fireEffect);
+                    if (Match3Scene.ComboCount < toDeleteCells.Count)
                     {
-                        Match3Scene.ComboCount = mToDeleteCell.Count;
+                        Match3Scene.ComboCount = toDeleteCells.Count;
                     }
                     if (effect != null)
                     {
                         effect.Depth = -3.9f;
-                        effect.Position = mToDeleteCell[i].Position;
+                        effect.Position = toDeleteCells[i].Position;
                         effect.Play(ChangeType.StartToEnd).OnFinish += () => { effect.DestroyImmediate(); };
                     }
                 }
                 if (!Scene.IsM3End)
                 {
-                    mToDeleteCell[i].DestroyBrick();
+                    toDeleteCells[i].DestroyBrick();
                 }
-                pos += mToDeleteCell[i].Position;
+                pos += toDeleteCells[i].Position;
                 int k = i;
                 TimeBomb.Create(GameRoot.Instance.gameObject, 0.4f).OnTime += () =>
                 {
-                    if (k < mToDeleteCell.Count && mToDeleteCell[k] != null)
+                    if (k < toDeleteCells.Count && toDeleteCells[k] != null)
                     {
-                        mToDeleteCell[k].IsFall = false;
+                        toDeleteCells[k].IsFall = false;
                     }
                 };
             }
@@ -385,8 +385,8 @@ public class Match3Field
         }
 		Sprite sprite = Sprite.Create(Scene.gameObject, "Effects", "Number"+count.ToString());
 		if(sprite != null) {
-			if(mToDeleteCell.Count > 1) {
-				pos /= (float)mToDeleteCell.Count;
+			if(toDeleteCells.Count > 1) {
+				pos /= (float)toDeleteCells.Count;
 			}
 			sprite.Depth = -6f;
 			sprite.Position = new Vector3(pos.x, pos.y, 0);
@@ -511,24 +511,24 @@ public class Match3Field
 
 	public bool ThreeTestSwapCombination(Match3Cell src, Match3Cell dst)
 	{
-		int temp = 0;
+		int srcType = 0;
 		if(src != null) {
-			temp = src.BrickType;
+			srcType = src.BrickType;
 		} else {
-			temp = 0;
+			srcType = 0;
 		}
 		if(dst != null && src != null) {
 			src.BrickType = dst.BrickType;
 		}
 		if(dst != null) {
-			dst.BrickType = temp;
+			dst.BrickType = srcType;
 		}
 		bool first = IsThreesCombination(src);
 		bool second = IsThreesCombination(dst);
 		if(src != null && dst != null) {
-			temp = src.BrickType;
+			srcType = src.BrickType;
 			src.BrickType = dst.BrickType;
-			dst.BrickType = temp;
+			dst.BrickType = srcType;
 		} 
 		if(first || second) {
 			return true;
@@ -704,24 +704,24 @@ public class Match3Field
 		return null;
 	}
 
-	public Vector2 CellsDelta(Match3Cell cellIndex1, Match3Cell cellIndex2)
+	public Vector2 CellsDelta(Match3Cell cell1, Match3Cell cell2)
 	{
 		Vector2 vec = Vector2.zero;
-		if(cellIndex1 != null && cellIndex2 != null) {
-			vec.x = Mathf.Abs(cellIndex2.FieldX-cellIndex1.FieldX);
-			vec.y = Mathf.Abs(cellIndex2.FieldY-cellIndex1.FieldY);
+		if(cell1 != null && cell2 != null) {
+			vec.x = Mathf.Abs(cell2.FieldX-cell1.FieldX);
+			vec.y = Mathf.Abs(cell2.FieldY-cell1.FieldY);
 		}
 		return vec;
 	}
 
-	public Vector2 CellsSignedDelta(Match3Cell cellIndex1, Match3Cell cellIndex2)
+	public Vector2 CellsSignedDelta(Match3Cell cell1, Match3Cell cell2)
 	{
 		Vector2 vec = Vector2.zero;
-		if(cellIndex1 == null || cellIndex2 == null) {
+		if(cell1 == null || cell2 == null) {
 			return vec;
 		}
-		vec.x = cellIndex2.FieldX-cellIndex1.FieldX;
-		vec.y = cellIndex2.FieldY-cellIndex1.FieldY;
+		vec.x = cell2.FieldX-cell1.FieldX;
+		vec.y = cell2.FieldY-cell1.FieldY;
 		return vec;
 	}
 
