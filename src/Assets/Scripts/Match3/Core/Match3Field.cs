@@ -386,7 +386,7 @@ public class Match3Field
 		Sprite sprite = Sprite.Create(Scene.gameObject, "Effects", "Number"+count.ToString());
 		if(sprite != null) {
 			if(toDeleteCells.Count > 1) {
-				pos /= (float)toDeleteCells.Count;
+				pos /= toDeleteCells.Count;
 			}
 			sprite.Depth = -6f;
 			sprite.Position = new Vector3(pos.x, pos.y, 0);
@@ -1240,11 +1240,11 @@ public class Match3Field
                                 int cx = mAdditiveCells[i].FieldX - 6;
                                 int cy = mAdditiveCells[i].FieldY - 7;
                                 arrowSprite.Position = new Vector3(495 + cx * 32, 205 - cy * 32, 0);
-                                arrowSprite.Scale = new Vector3((float)Math.Sqrt((float)(cx * cx + cy * cy)) * 0.17067f * 0.3f, (float)Math.Sqrt((float)(cx * cx + cy * cy)) * 0.17067f, 0);
+                                arrowSprite.Scale = new Vector3((float)Math.Sqrt(cx * cx + cy * cy) * 0.17067f * 0.3f, (float)Math.Sqrt(cx * cx + cy * cy) * 0.17067f, 0);
                                 Vector3 CircleRotation = new Vector3(-7, 0, 0);
                                 Vector3 RotationToBomb = new Vector3(cx, cy, 0);
                                 float scalar = CircleRotation.x * RotationToBomb.x + CircleRotation.y * RotationToBomb.y + CircleRotation.z * RotationToBomb.z;
-                                float lenghts = (float)Math.Sqrt((double)(CircleRotation.x * CircleRotation.x + CircleRotation.y * CircleRotation.y + CircleRotation.z * CircleRotation.z)) * (float)Math.Sqrt((double)(RotationToBomb.x * RotationToBomb.x + RotationToBomb.y * RotationToBomb.y + RotationToBomb.z * RotationToBomb.z));
+                                float lenghts = (float)Math.Sqrt(CircleRotation.x * CircleRotation.x + CircleRotation.y * CircleRotation.y + CircleRotation.z * CircleRotation.z) * (float)Math.Sqrt(RotationToBomb.x * RotationToBomb.x + RotationToBomb.y * RotationToBomb.y + RotationToBomb.z * RotationToBomb.z);
                                 float angles = (float)Math.Acos(scalar / lenghts);
 
                                 angles *= 57.29578f;
