@@ -14,7 +14,7 @@ public class Match3Cell : ChangeListener
 	public bool IsMonetEmptyAddit = false;
 	private Dialog dlgMonet;
 	public static float ArtefactGrow = 10;
-	private Sprite spr;
+	private Sprite mSurpriseSprite;
 	private Sprite iconMonet;
 	private int randomSelectMonet = -1;
 	public bool IsPointOnWay
@@ -321,12 +321,12 @@ public class Match3Cell : ChangeListener
 	{
 		Brick.ChangePosition(Position, destination.Position, 0.1f, ChangeType.StartToEnd);
 		destination.Brick.ChangePosition(destination.Position, Position, 0.1f, ChangeType.StartToEnd);
-		Sprite srt = destination.Brick;
+		Sprite destinationBrick = destination.Brick;
 		destination.Brick = Brick;
-		Brick = srt;
-		int iType = destination.BrickType;
+		Brick = destinationBrick;
+		int destinationType = destination.BrickType;
 		destination.BrickType = BrickType;
-		BrickType = iType;
+		BrickType = destinationType;
 
 		Transform tr = Brick.gameObject.transform;
 		tr.parent = gameObject.transform;
@@ -520,9 +520,9 @@ public class Match3Cell : ChangeListener
 
 							DownPanelM3.ArtefactSprite[iArt].ChangeScale(artScale, 0f, ChangeType.StartToEnd);
 							float cx=10f;
-							float price=(cx+(DownPanelM3.ArtefactSprite[iArt].Scale.y)*44);
+							float artY=(cx+(DownPanelM3.ArtefactSprite[iArt].Scale.y)*44);
 							var pos=DownPanelM3.ArtefactSprite[iArt].Position;
-							Vector3 artPosition= new Vector3(pos.x,price,pos.z);
+							Vector3 artPosition= new Vector3(pos.x,artY,pos.z);
 							DownPanelM3.ArtefactSprite[iArt].ChangePosition(artPosition, 0f, ChangeType.StartToEnd);
 							if (!Field.Scene.mDownPanel.IsEnabledArtefact[iArt])
 							{
@@ -556,13 +556,13 @@ public class Match3Cell : ChangeListener
 						mBrick.Depth = 10;
 						mBrick.Scale = new Vector3(0, 0, 1);
 
-						spr = Sprite.Create(gameObject, Field.ElementsSet, "Puzl");
-						spr.Position = Position;
-						spr.Depth = -2.15f;
-						spr.Scale = new Vector3(0.12f * Match3Field.ScaleX, 0.12f * Match3Field.ScaleY, 1f);
-						ParticlesEmitter pePazzle = ParticlesEmitter.Create(spr.gameObject, "artefact1");
+						mSurpriseSprite = Sprite.Create(gameObject, Field.ElementsSet, "Puzl");
+						mSurpriseSprite.Position = Position;
+						mSurpriseSprite.Depth = -2.15f;
+						mSurpriseSprite.Scale = new Vector3(0.12f * Match3Field.ScaleX, 0.12f * Match3Field.ScaleY, 1f);
+						ParticlesEmitter pePazzle = ParticlesEmitter.Create(mSurpriseSprite.gameObject, "artefact1");
 						pePazzle.Depth = -20;
-						pePazzle.Position = spr.Position;
+						pePazzle.Position = mSurpriseSprite.Position;
 
 						TimeBomb.Create(GameRoot.Instance.gameObject, 2f).OnTime = delegate
 							{
@@ -571,9 +571,9 @@ public class Match3Cell : ChangeListener
 							};
 						AdditionalSprite.Play(ChangeType.StartToEnd).OnFinish = delegate
 						{
-						spr.Depth = -20;
+						mSurpriseSprite.Depth = -20;
 							AdditionalSprite.DestroyImmediate();
-							Field.StartMinigameEffect(spr).OnFinish = delegate
+							Field.StartMinigameEffect(mSurpriseSprite).OnFinish = delegate
 							{
 								TimeBomb.Create(GameRoot.Instance.gameObject, 0).OnTime = delegate
 								{
@@ -597,22 +597,22 @@ public class Match3Cell : ChangeListener
 
 							if (Field.NumClosedCell > 0 && Field.StoneCount <= 0)
 							{
-								spr = Sprite.Create(gameObject, Field.ElementsSet, "Sunduk");
+								mSurpriseSprite = Sprite.Create(gameObject, Field.ElementsSet, "Sunduk");
 
 								IsLockedOnce = true;
 								mBrick.Depth = 10;
 								mBrick.Scale = new Vector3(0, 0, 1);
 
 								if (mBrick != null) mBrick.DestroyImmediate();
-								spr.Scale = new Vector3(0.75f, 0.75f, 1f);
-								spr.Position = new Vector3(Position.x, Position.y + 7, 1);
-								spr.Depth = -2.15f;
+								mSurpriseSprite.Scale = new Vector3(0.75f, 0.75f, 1f);
+								mSurpriseSprite.Position = new Vector3(Position.x, Position.y + 7, 1);
+								mSurpriseSprite.Depth = -2.15f;
 								AdditionalSprite.Play(ChangeType.StartToEnd).OnFinish += delegate
 								{
 									AdditionalSprite.DestroyImmediate();
 								};
 
-								Field.Scene.Sunduk = spr;
+								Field.Scene.Sunduk = mSurpriseSprite;
 
 								Field.Scene.SundukVisible = true;
 							}
@@ -628,19 +628,19 @@ public class Match3Cell : ChangeListener
 								mBrick.Depth = 10;
 								mBrick.Scale = new Vector3(0, 0, 1);
 
-								spr = Sprite.Create(gameObject, Field.ElementsSet, "Sunduk");
-								spr.Scale = new Vector3(0.75f, 0.75f, 1f);
-								spr.Position = new Vector3(Position.x, Position.y + 7, 1);
-								spr.Depth = -12.15f;
+								mSurpriseSprite = Sprite.Create(gameObject, Field.ElementsSet, "Sunduk");
+								mSurpriseSprite.Scale = new Vector3(0.75f, 0.75f, 1f);
+								mSurpriseSprite.Position = new Vector3(Position.x, Position.y + 7, 1);
+								mSurpriseSprite.Depth = -12.15f;
 
-								Field.Scene.Sunduk = spr;
+								Field.Scene.Sunduk = mSurpriseSprite;
 
 								if (AdditionalSprite != null)
 								{
 									AdditionalSprite.Play(ChangeType.StartToEnd).OnFinish += delegate
 									{
 										AdditionalSprite.DestroyImmediate();
-										spr.Depth = -10;
+										mSurpriseSprite.Depth = -10;
 										if (mBrick != null) mBrick.DestroyImmediate();
 										if (Brick != null) Brick.ChangeScale(new Vector3(0, 0, 1), 0, ChangeType.StartToEnd);
 										if (BackImage != null)  BackImage.Depth = -7.2f;
@@ -859,10 +859,10 @@ public class Match3Cell : ChangeListener
 						if (scoreAdd != null) scoreAdd.Destroy(0.5f);
 					};
 
-					List<Vector3> v3 = new List<Vector3>();
-					v3.Add(iconMonet.Position);																// этап увеличения
-				    v3.Add((iconMonet.Position+new Vector3(100,-200,1)+Field.Scene.mUpPanel.mResources.Position)/2);	// удаленее до середины
-					v3.Add(Field.Scene.mUpPanel.mResources.Position);										// этап передвижения в верхний монет
+					List<Vector3> path = new List<Vector3>();
+					path.Add(iconMonet.Position);																// этап увеличения
+				    path.Add((iconMonet.Position+new Vector3(100,-200,1)+Field.Scene.mUpPanel.mResources.Position)/2);	// удаленее до середины
+					path.Add(Field.Scene.mUpPanel.mResources.Position);										// этап передвижения в верхний монет
 					
 					// передвижение до верхнего монета
 					ParticlesEmitter pePazzle = ParticlesEmitter.Create(iconMonet.gameObject,"hintshinines_flay");
@@ -871,7 +871,7 @@ public class Match3Cell : ChangeListener
           			if(iconMonet != null) iconMonet.ChangeScale(new Vector3(1, 1, 1), 0.3f, ChangeType.StartToEnd).OnFinish+=delegate {
 						if (iconMonet != null)
 						{
-							iconMonet.ChangePosition(ref v3, 1.5f, ChangeType.StartToEnd).OnFinish+=delegate {
+							iconMonet.ChangePosition(ref path, 1.5f, ChangeType.StartToEnd).OnFinish+=delegate {
 								GameRoot.Profiles.Current.ResourcesCount+=( randomSelectMonet>25? 100:500);
 								GameRoot.Profiles.Save();
 								Field.Scene.mUpPanel.mResources.Text=GameRoot.Profiles.Current.ResourcesCount.ToString();
@@ -1038,17 +1038,17 @@ public class Match3Cell : ChangeListener
 
 	private void FillScore(int index)
 	{
-		Sprite sprGosby = Sprite.Create(gameObject,Field.ElementsSet,"Brick"+(index+1));
+		Sprite flyingBrick = Sprite.Create(gameObject,Field.ElementsSet,"Brick"+(index+1));
 		BricksCount[index]++;
-		sprGosby.Depth = -3f;
-		sprGosby.Position = new Vector3(Brick.Position.x, Brick.Position.y, 0);
-		sprGosby.Scale = new Vector3(0.5f, 0.5f, 0.5f);
-		sprGosby.ChangeAngles(new Vector3(0, 0, 360), 1f, ChangeType.StartToEnd);
-		sprGosby.ChangePosition(new Vector3(287 + (120*index), 52, 0), 1f, ChangeType.StartToEnd);
-		sprGosby.ChangeColor(new Color(1f, 1f, 1f, 1f), 1f, ChangeType.StartToEnd);
-		sprGosby.Destroy(1f);
+		flyingBrick.Depth = -3f;
+		flyingBrick.Position = new Vector3(Brick.Position.x, Brick.Position.y, 0);
+		flyingBrick.Scale = new Vector3(0.5f, 0.5f, 0.5f);
+		flyingBrick.ChangeAngles(new Vector3(0, 0, 360), 1f, ChangeType.StartToEnd);
+		flyingBrick.ChangePosition(new Vector3(287 + (120*index), 52, 0), 1f, ChangeType.StartToEnd);
+		flyingBrick.ChangeColor(new Color(1f, 1f, 1f, 1f), 1f, ChangeType.StartToEnd);
+		flyingBrick.Destroy(1f);
 
-		sprGosby.Play(ChangeType.StartToEndCicled);
+		flyingBrick.Play(ChangeType.StartToEndCicled);
 	}
 
 	#region static
