@@ -328,8 +328,7 @@ public class Match3Cell : ChangeListener
 		destination.BrickType = BrickType;
 		BrickType = destinationType;
 
-		Transform tr = Brick.gameObject.transform;
-		tr.parent = gameObject.transform;
+		Brick.gameObject.transform.parent = gameObject.transform;
 		destination.Brick.gameObject.transform.parent = destination.gameObject.transform;
 	}
 
@@ -508,9 +507,8 @@ public class Match3Cell : ChangeListener
 					{
 						if (BrickType == iArt + 1)									// в случае если тип фигуры соответствует артефакту попадаем
 						{
-							float cd=1;
 							var scl=DownPanelM3.ArtefactSprite[iArt].Scale;
-							Vector3 artScale= new Vector3(cd,scl.y+(ArtefactGrow/DownPanelM3.ArtefactPower[iArt]),1);
+							Vector3 artScale= new Vector3(1,scl.y+(ArtefactGrow/DownPanelM3.ArtefactPower[iArt]),1);
 
 							if (artScale.y >= 0.85f) 
 							{
@@ -519,8 +517,7 @@ public class Match3Cell : ChangeListener
 							}
 
 							DownPanelM3.ArtefactSprite[iArt].ChangeScale(artScale, 0f, ChangeType.StartToEnd);
-							float cx=10f;
-							float artY=(cx+(DownPanelM3.ArtefactSprite[iArt].Scale.y)*44);
+							float artY=10f+DownPanelM3.ArtefactSprite[iArt].Scale.y*44;
 							var pos=DownPanelM3.ArtefactSprite[iArt].Position;
 							Vector3 artPosition= new Vector3(pos.x,artY,pos.z);
 							DownPanelM3.ArtefactSprite[iArt].ChangePosition(artPosition, 0f, ChangeType.StartToEnd);
