@@ -35,7 +35,7 @@ public class UpPanel : Window
     public static UpPanel CreateWithElements(DynamicScene callScene, string ElementSet, DynamicScene.CrossSceneEffect effect)
     {
 	    GameObject		node = new GameObject();
-	    UpPanel	win  = node.AddComponent<UpPanel>() as UpPanel;
+	    UpPanel	win  = node.AddComponent<UpPanel>();
 	    if (!win.Initialize(callScene, null, "Panels/uppanel_scene", effect, false))
 	    {
 		    Logger.Message("Error create upanel window.");

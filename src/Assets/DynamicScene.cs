@@ -490,7 +490,6 @@ public class DynamicScene : ChangeListener
 		object[] args=new object[2];
 		args[0]=callScene;
 		args[1]=effect;
-		object obj=mi.Invoke(null, args);
-		return (DynamicScene)obj;
+		return (DynamicScene)mi.Invoke(null, args);
 	}
 }

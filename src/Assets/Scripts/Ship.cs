@@ -435,7 +435,7 @@ public class Ship : Window
 		static public bool AddShipPuzzle(int trophy)
 		{
 				ShipPuzzleAdd = 0;
-				if ((GameRoot.Profiles.Current.ShipProgress) > 0) {
+				if (GameRoot.Profiles.Current.ShipProgress > 0) {
 						return true;
 				}
 				return false;

@@ -104,7 +104,7 @@ public class MainMenu : Window
 		GameObject _gameObject = new GameObject();
 		_gameObject.transform.parent = parent.transform;
 		MainMenu mainmenu = _gameObject.AddComponent<MainMenu>();
-		if( !mainmenu.Initialize(null, (ParseNodeDeledate)null, "MainMenu/mainmenu_scene", effect, true) )
+		if( !mainmenu.Initialize(null, null, "MainMenu/mainmenu_scene", effect, true) )
 		{
 			Logger.Message("MainMenu create error");
 			GameObject.DestroyImmediate(_gameObject);

@@ -166,7 +166,6 @@ public class MapScene : Window
 	{ 
 		int num = 0;
 		bool check = false;
-		string str = String.Empty;
 		do
 		{
 			num = Tools.Randomize.Int(0, PositionsFish.Count - 1);
@@ -187,10 +186,6 @@ public class MapScene : Window
 		}while(check != true);
 		
 		checkPositions[pos] = num;
-		for(int i=0; i < checkPositions.Length; i++)
-		{
-			str += "!! " + checkPositions[i] + " ";
-		}
 		return PositionsFish[checkPositions[pos]];
 	}
 	
