@@ -485,8 +485,8 @@ public class DynamicScene : ChangeListener
 	
 	public static DynamicScene CreateDynamicReflect(DynamicScene callScene, string className, CrossSceneEffect effect)
 	{
-		Type cTo = System.Reflection.Assembly.GetExecutingAssembly().GetType(className);
-		System.Reflection.MethodInfo mi=cTo.GetMethod("Create");
+		Type sceneType = System.Reflection.Assembly.GetExecutingAssembly().GetType(className);
+		System.Reflection.MethodInfo mi=sceneType.GetMethod("Create");
 		object[] args=new object[2];
 		args[0]=callScene;
 		args[1]=effect;

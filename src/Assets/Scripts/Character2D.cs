@@ -48,17 +48,17 @@ public class Character2D : ChangeListener
 				{
 					mIdleTime = 0;
 					mIdles.Visible = false;
-					int cr = Tools.Randomize.Int(5, 9);
-					mIdles[cr].Visible = true;
-					ChangeKey ch = mIdles[cr].Play(ChangeType.StartToEnd);
-					if (cr==5) GameRoot.SoundSystem.PlaySound("Girl_Hand");
-					if (cr==6) GameRoot.SoundSystem.PlaySound("Girl_dance");
-					if (cr==7) GameRoot.SoundSystem.PlaySound("Girl_Gymnastic");
-					if (cr==8) GameRoot.SoundSystem.PlaySound("Girl_Yawn");
-					if (cr==9) GameRoot.SoundSystem.PlaySound("Girl_dance_2");
-					if (ch != null)
+					int idle = Tools.Randomize.Int(5, 9);
+					mIdles[idle].Visible = true;
+					ChangeKey key = mIdles[idle].Play(ChangeType.StartToEnd);
+					if (idle==5) GameRoot.SoundSystem.PlaySound("Girl_Hand");
+					if (idle==6) GameRoot.SoundSystem.PlaySound("Girl_dance");
+					if (idle==7) GameRoot.SoundSystem.PlaySound("Girl_Gymnastic");
+					if (idle==8) GameRoot.SoundSystem.PlaySound("Girl_Yawn");
+					if (idle==9) GameRoot.SoundSystem.PlaySound("Girl_dance_2");
+					if (key != null)
 					{
-						ch.OnFinish += IdleEnd;
+						key.OnFinish += IdleEnd;
 					}
 				}
 				else

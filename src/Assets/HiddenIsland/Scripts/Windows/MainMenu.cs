@@ -18,8 +18,8 @@ public class MainMenu : Window
 	
 	private Color colorStart = Color.white;
 	private Color colorChange = Color.white;
-	private Vector3 v3Start = Vector3.zero;
-	private Vector3 v3Change = Vector3.zero;
+	private Vector3 positionStart = Vector3.zero;
+	private Vector3 positionChange = Vector3.zero;
 	private bool IsNotWelc = true;
 	private bool IsWelc;
 	
@@ -120,9 +120,9 @@ public class MainMenu : Window
 		mainmenu.mWelcomeMessage.name = "WelcomeString";
 		mainmenu.colorStart = mainmenu.mWelcomeMessage.MainColor;
 		mainmenu.colorChange = new Color(1f,200/255f,0f);
-		mainmenu.v3Start = mainmenu.mWelcomeMessage.Position;
-		mainmenu.v3Change = mainmenu.mWelcomeMessage.Position;
-		mainmenu.v3Change = new Vector3(mainmenu.mWelcomeMessage.Position.x,mainmenu.mWelcomeMessage.Position.y+10f,1f);
+		mainmenu.positionStart = mainmenu.mWelcomeMessage.Position;
+		mainmenu.positionChange = mainmenu.mWelcomeMessage.Position;
+		mainmenu.positionChange = new Vector3(mainmenu.mWelcomeMessage.Position.x,mainmenu.mWelcomeMessage.Position.y+10f,1f);
 		mainmenu.mWelcomeMessage.Text = GameRoot.Texts.GetString(50015) + GameRoot.Profiles.CurrentName;
 		mainmenu.mWelcomeMessage.Position = new Vector3( (1024 - mainmenu.mWelcomeMessage.Width) * 0.5f, 730f, mainmenu.mWelcomeMessage.Depth );
 		

@@ -135,8 +135,8 @@ public class MapScene : Window
 		
 		if(GameRoot.Profiles.Current.Build >= 17)
 		{
-			Sprite shp = mapWnd.GetSprite("Ship");
-			if(shp != null) shp.Visible = true;
+			Sprite ship = mapWnd.GetSprite("Ship");
+			if(ship != null) ship.Visible = true;
 		}
 		
 		mapWnd.cld1 = mapWnd.GetSprite("CloudsFar1"); mapWnd.cld1.MainTexture.wrapMode = TextureWrapMode.Repeat;
@@ -158,34 +158,34 @@ public class MapScene : Window
 	{
 		GameRoot.Profiles.Save();
 		
-		AskExitMenu procWnd = AskExitMenu.Create(this, DynamicScene.CrossSceneEffect.Dark);
-		procWnd.Depth = -5f;
+		AskExitMenu askExit = AskExitMenu.Create(this, DynamicScene.CrossSceneEffect.Dark);
+		askExit.Depth = -5f;
 	}
 	
 	private Vector3 NewPostions(int pos)
 	{ 
-		int num = 0;
-		bool check = false;
+		int index = 0;
+		bool isFree = false;
 		do
 		{
-			num = Tools.Randomize.Int(0, PositionsFish.Count - 1);
+			index = Tools.Randomize.Int(0, PositionsFish.Count - 1);
 			for(int i=0; i < checkPositions.Length; i++)
 			{
-				if(num == checkPositions[i])
+				if(index == checkPositions[i])
 				{
-					check = false;
+					isFree = false;
 					break;
 				}
-				check = true;
+				isFree = true;
 			}
-			if(!check)
+			if(!isFree)
 			{
-				checkPositions[pos] = num;
+				checkPositions[pos] = index;
 			}
 			
-		}while(check != true);
+		}while(isFree != true);
 		
-		checkPositions[pos] = num;
+		checkPositions[pos] = index;
 		return PositionsFish[checkPositions[pos]];
 	}
 	
@@ -245,8 +245,8 @@ public class MapScene : Window
 				{
 					if(spr.MouseOver && check == false)
 					{
-						Sprite spr2 = GetSprite("Flag" + i);
-						if(spr2 != null && spr2.ScaleKey == null) spr2.ChangeScale(new Vector3(1.2f,1.2f,1f), 0.3f, ChangeType.StartToEnd);
+						Sprite flag = GetSprite("Flag" + i);
+						if(flag != null && flag.ScaleKey == null) flag.ChangeScale(new Vector3(1.2f,1.2f,1f), 0.3f, ChangeType.StartToEnd);
 						if(Input.GetMouseButtonDown(0))
 						{
 							// if current level
@@ -264,15 +264,15 @@ public class MapScene : Window
 					}
 					else
 					{
-						Sprite spr2 = GetSprite("Flag" + i);
-						if(spr2 != null)
+						Sprite flag = GetSprite("Flag" + i);
+						if(flag != null)
 						{
-							if(spr2.ScaleKey != null)
+							if(flag.ScaleKey != null)
 							{
-								spr2.ScaleKey.Stop();
-								spr2.ScaleKey = null;
+								flag.ScaleKey.Stop();
+								flag.ScaleKey = null;
 							}
-							spr2.ChangeScale(new Vector3(0.8f,0.8f,1f), 0.2f, ChangeType.StartToEnd);
+							flag.ChangeScale(new Vector3(0.8f,0.8f,1f), 0.2f, ChangeType.StartToEnd);
 						}
 					}
 				}
