@@ -65,7 +65,7 @@ public class UpPanel : Window
     }
 
     //------------------------------------------------------------------------
-    public static UpPanel Create(DynamicScene callScene, string ElementSet, int gamep, DynamicScene.CrossSceneEffect effect)
+    public static UpPanel Create(DynamicScene callScene, string ElementSet, int gameplay, DynamicScene.CrossSceneEffect effect)
     {
         GameObject node = new GameObject();
         UpPanel win = node.AddComponent<UpPanel>();
@@ -77,7 +77,7 @@ public class UpPanel : Window
         }
 
         win.Depth = GameRoot.WindowLeyer;
-        if (gamep != 7)
+        if (gameplay != 7)
             win.mSceneName = TextLabel.Create(node, "default", "red");
         else
             win.mSceneName = TextLabel.Create(node, "default", "yellow");
@@ -88,22 +88,22 @@ public class UpPanel : Window
         win.mSceneName.MainColor = Tools.Color(255, 255, 255, 255);
         win.mSceneName.Text = GameRoot.SceneName;
         win.GetButton("MenuButton").Depth = -25.0f;
-        if (gamep == 1)
+        if (gameplay == 1)
             win.mSceneName.Text += GameRoot.Texts.GetString(50016);
-        else if (gamep == 2)
+        else if (gameplay == 2)
             win.mSceneName.Text += GameRoot.Texts.GetString(50017);
-        else if (gamep == 3)
+        else if (gameplay == 3)
             win.mSceneName.Text = GameRoot.Texts.GetString(50018);
-        else if (gamep == 4)
+        else if (gameplay == 4)
             win.mSceneName.Text = GameRoot.Texts.GetString(50019);
-        else if (gamep == 5)
+        else if (gameplay == 5)
             win.mSceneName.Text = GameRoot.Texts.GetString(50020);
-        else if (gamep == 6)
+        else if (gameplay == 6)
             win.mSceneName.Text = GameRoot.Texts.GetString(50021);
-        else if (gamep == 7)
+        else if (gameplay == 7)
             win.mSceneName.Text = GameRoot.Texts.GetString(50013);
         win.mSceneName.Position = new Vector3((1024.0f - win.mSceneName.Width) / 2 + 15, 752.0f, win.mSceneName.Depth);
-        if (gamep == 7)
+        if (gameplay == 7)
             win.mSceneName.Position = new Vector3(578, 752.0f, 1.0f);
 
         win.mResources = TextLabel.Create(node, "default", "yellow");
@@ -160,15 +160,15 @@ public class UpPanel : Window
         if (ResourcesValue != GameRoot.Profiles.Current.ResourcesCount)
         {
             float measurement = 1.0f / Mathf.Abs(GameRoot.Profiles.Current.ResourcesCount - ResourcesValue);
-            float deltaTime = Mathf.Abs(GameRoot.Profiles.Current.ResourcesCount - ResourcesValue);
+            float difference = Mathf.Abs(GameRoot.Profiles.Current.ResourcesCount - ResourcesValue);
             int resOffset = 1;
-            if (deltaTime > 10)
+            if (difference > 10)
                 resOffset = 5;
-            if (deltaTime > 100)
+            if (difference > 100)
                 resOffset = 50;
-            if (deltaTime > 1000)
+            if (difference > 1000)
                 resOffset = 500;
-            if (deltaTime > 10000)
+            if (difference > 10000)
                 resOffset = 5000;
 
             resTime += Time.deltaTime * 10;

@@ -19,14 +19,14 @@ public class Ship : Window
 		static public int ShipPuzzleAdd = 0;
 		static public Ship Create (DynamicScene parent, string ActionString, int progres, DynamicScene.CrossSceneEffect effect)
 		{
-				GameObject obj = new GameObject ();  
+				GameObject newObject = new GameObject ();  
 				if (parent != null)  
-						obj.transform.parent = parent.transform;
-				Ship shipScene = obj.AddComponent<Ship> ();
+						newObject.transform.parent = parent.transform;
+				Ship shipScene = newObject.AddComponent<Ship> ();
 
 				if (!shipScene.Initialize (parent, null, "Ship/scene", effect, true)) {
 						Logger.Message ("Error create hidden scene Ship");
-						DestroyImmediate (obj);  
+						DestroyImmediate (newObject);  
 						return null;
 				}
 
@@ -50,7 +50,7 @@ public class Ship : Window
 				shipScene.GetSprite ("Mask").Depth = -19;
 				shipScene.GetSprite ("Glares").Depth = -20;
 				
-				shipScene.NameProgress = TextLabel.Create (obj, "default", "yellow");
+				shipScene.NameProgress = TextLabel.Create (newObject, "default", "yellow");
 				shipScene.NameProgress.Text = GameRoot.Texts.GetString (50013);
 				shipScene.NameProgress.Position = new Vector3 (504, 753, 1);
 				shipScene.NameProgress.Depth = -20;
@@ -238,7 +238,7 @@ public class Ship : Window
 				}
 				else{
 					shipScene.mUpPanel.GetButton("MenuButton").Enabled = false;
-					TimeBomb.Create (obj, shipScene.startDelay).OnTime = () =>
+					TimeBomb.Create (newObject, shipScene.startDelay).OnTime = () =>
 					{
 						TimeBomb.Create (GameRoot.Instance.gameObject, shipScene.timeFillingbar + shipScene.timeCreatePartofShip).OnTime += () =>
 						{
@@ -444,8 +444,8 @@ public class Ship : Window
 		public void ExitInMenu()
 		{
 				GameRoot.Profiles.Save ();
-				AskExitMenu seLoadTrophy = AskExitMenu.Create (this, DynamicScene.CrossSceneEffect.Dark);
-				seLoadTrophy.Depth = -10;
+				AskExitMenu askExit = AskExitMenu.Create (this, DynamicScene.CrossSceneEffect.Dark);
+				askExit.Depth = -10;
 		}
 		
 		void Update()

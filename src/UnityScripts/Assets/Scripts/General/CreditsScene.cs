@@ -130,17 +130,17 @@ GameRoot.Texts.GetString( 50091 ) + "|" + GameRoot.Texts.GetString( 50092 );
 		if( currTimePicture > 10 )
 		{
 			currTimePicture = 0;
-			int numb = Tools.Randomize.Int( 1, 6 );
+			int picture = Tools.Randomize.Int( 1, 6 );
 			for( int i = 1; i <= 6; i++ )
 			{
-				string str = "BackPicture" + i;
-				if( i == numb ) //выбираем заднюю
+				string pictureName = "BackPicture" + i;
+				if( i == picture ) //выбираем заднюю
 				{
-					GetSprite( str ).Depth = -36;
+					GetSprite( pictureName ).Depth = -36;
 				}
 				else
 				{
-					GetSprite( str ).Depth = -35;
+					GetSprite( pictureName ).Depth = -35;
 				}
 			}
 		}
@@ -163,8 +163,8 @@ GameRoot.Texts.GetString( 50091 ) + "|" + GameRoot.Texts.GetString( 50092 );
 		{
 			for( int i = 1; i <= 6; i++ )
 			{
-				string str = "BackPicture" + i;
-				GetSprite( str ).ChangeColor( new Color( 0, 0, 0, 1 ), 6.0f, ChangeType.StartToEnd );
+				string pictureName = "BackPicture" + i;
+				GetSprite( pictureName ).ChangeColor( new Color( 0, 0, 0, 1 ), 6.0f, ChangeType.StartToEnd );
 			}
 
 			GetSprite( "PanelBack" ).ChangeColor( new Color( 0, 0, 0, 1 ), 6.0f, ChangeType.StartToEnd );

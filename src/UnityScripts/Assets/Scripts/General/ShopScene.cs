@@ -176,7 +176,7 @@ public class Shop : Window
 	}
 	private bool ShowShop()
 	{
-		bool res = false;
+		bool canBuy = false;
 
 		for( int i = 1; i < 6; i++ )
 		{
@@ -216,7 +216,7 @@ public class Shop : Window
 					button.Visible = true;
 					button.Active = true;
 				}
-				res = true;
+				canBuy = true;
 			}
 			else
 			{
@@ -225,14 +225,14 @@ public class Shop : Window
 				mask.Visible = true;
 			}
 		}
-		return res;
+		return canBuy;
 	}
 
 	public void ExitInMenu()
 	{		
 		GameRoot.Profiles.Save();
-		AskExitMenu askRestart = AskExitMenu.Create( this, DynamicScene.CrossSceneEffect.Dark );
-		askRestart.Depth = -10f;
+		AskExitMenu askExit = AskExitMenu.Create( this, DynamicScene.CrossSceneEffect.Dark );
+		askExit.Depth = -10f;
 	}
 
 	void CloseNoMoney()
