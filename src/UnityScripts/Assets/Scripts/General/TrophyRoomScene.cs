@@ -7,7 +7,7 @@ public class TrophyRoom : Window
 {
 
 	static List<int> OldState = new List<int>();
-	static Window DescWindows = null;
+	static Window DescWindow = null;
 
 	bool CheckNew = false;
 
@@ -91,31 +91,31 @@ public class TrophyRoom : Window
 			if( TrophyAdd > 0 )
 			{
 				Enabled = false;
-				DescWindows = CreateWindow( this, "Panels/trophy_description", DynamicScene.CrossSceneEffect.None, false );
-				DescWindows.Visible = false;
-				DescWindows.GetButton( "OkButton" ).TextColorTrue = new Color( 1, 0.9019608f, 0, 1 );
+				DescWindow = CreateWindow( this, "Panels/trophy_description", DynamicScene.CrossSceneEffect.None, false );
+				DescWindow.Visible = false;
+				DescWindow.GetButton( "OkButton" ).TextColorTrue = new Color( 1, 0.9019608f, 0, 1 );
 
-				TextLabel text = TextLabel.Create( DescWindows.gameObject, "default", "red" );
+				TextLabel text = TextLabel.Create( DescWindow.gameObject, "default", "red" );
 				text.TextSize = 8;
 				text.Text = GameRoot.Texts.GetString( 50003 );
 				text.Position = new Vector3( 430, 520, 0 );
 				text.Depth = -2;
 
-				Sprite trophy = Sprite.Create( DescWindows.gameObject, name, TrophyAdd.ToString() );
+				Sprite trophy = Sprite.Create( DescWindow.gameObject, name, TrophyAdd.ToString() );
 				trophy.Position = new Vector3( 512, 415 );
 				trophy.Scale = new Vector3( 0.9f, 0.9f, 1 );
 				trophy.Depth = -2;
 				trophy.Angles = new Vector3( 0, 0, 64 );
 				GameRoot.Texts.SplitString( 
-					DescWindows.GetSprite( "BackImage" ), 10, -90, 410, 270, 8, GameRoot.Texts.GetString( 900 + TrophyAdd ), TextAlignment.Center );
-				DescWindows.ActionProcessing( string.Empty );
-				if( DescWindows != null && DescWindows.GetButton( "OkButton" ) != null )
+					DescWindow.GetSprite( "BackImage" ), 10, -90, 410, 270, 8, GameRoot.Texts.GetString( 900 + TrophyAdd ), TextAlignment.Center );
+				DescWindow.ActionProcessing( string.Empty );
+				if( DescWindow != null && DescWindow.GetButton( "OkButton" ) != null )
 				{
-					DescWindows.GetButton( "OkButton" ).OnPress = delegate()
+					DescWindow.GetButton( "OkButton" ).OnPress = delegate()
 					{
-						if( DescWindows != null )
+						if( DescWindow != null )
 						{
-							DescWindows.DestroyImmediate();
+							DescWindow.DestroyImmediate();
 						}
 						Enabled = true;
 					};
@@ -172,9 +172,9 @@ public class TrophyRoom : Window
 		}
 
 
-		if( DescWindows != null )
+		if( DescWindow != null )
 		{
-			DescWindows.Visible = Enabled;
+			DescWindow.Visible = Enabled;
 		}
 		if( !UpdateChanger() )
 		{
@@ -188,7 +188,7 @@ public class TrophyRoom : Window
 		{
 			if( GameRoot.Profiles.Current.Trophy.Contains( i ) )
 			{
-				if( DescWindows != null )
+				if( DescWindow != null )
 				{
 					GetSprite( i.ToString() ).Enabled = false;
 				}
@@ -212,9 +212,9 @@ public class TrophyRoom : Window
 							OldState.Add( i );
 
 							Sprite trophy = GetSprite( TrophyAdd.ToString() );
-							if( DescWindows != null )
+							if( DescWindow != null )
 							{
-								DescWindows.OnDestroyDelegate += delegate()
+								DescWindow.OnDestroyDelegate += delegate()
 								{
 									trophy.Visible = true;
 									trophy.MainColor = new Color( 0, 0, 0, 0 );
@@ -265,30 +265,30 @@ public class TrophyRoom : Window
 								{
 									{
 										Enabled = false;
-										DescWindows = CreateWindow( this, "Panels/trophy_description", DynamicScene.CrossSceneEffect.Dark, false );
-										DescWindows.Visible = false;
-										DescWindows.GetButton( "OkButton" ).OnPress = delegate()
+										DescWindow = CreateWindow( this, "Panels/trophy_description", DynamicScene.CrossSceneEffect.Dark, false );
+										DescWindow.Visible = false;
+										DescWindow.GetButton( "OkButton" ).OnPress = delegate()
 										{
-											DescWindows.DestroyImmediate();
+											DescWindow.DestroyImmediate();
 											Enabled = true;
 										};
-										DescWindows.GetButton( "OkButton" ).TextColorTrue = new Color( 1, 0.9019608f, 0, 1 );
+										DescWindow.GetButton( "OkButton" ).TextColorTrue = new Color( 1, 0.9019608f, 0, 1 );
 
 
-										TextLabel text = TextLabel.Create( DescWindows.gameObject, "default", "red" );
+										TextLabel text = TextLabel.Create( DescWindow.gameObject, "default", "red" );
 										text.TextSize = 8;
 										text.Text = GameRoot.Texts.GetString( 50003 );
 										text.Position = new Vector3( 430, 520, 0 );
 										text.Depth = -2;
 
 										
-										Sprite trophySprite = Sprite.Create( DescWindows.gameObject, name, i.ToString() );
+										Sprite trophySprite = Sprite.Create( DescWindow.gameObject, name, i.ToString() );
 										trophySprite.Position = new Vector3( 512, 415 );
 										trophySprite.Depth = -2;
 										trophySprite.Angles = new Vector3( 0, 0, 64 );
 										GameRoot.Texts.SplitString( 
-										    DescWindows.GetSprite( "BackImage" ), 10, -90, 410, 270, 8, GameRoot.Texts.GetString( 900 + i ), TextAlignment.Center );
-										DescWindows.ActionProcessing( string.Empty );
+										    DescWindow.GetSprite( "BackImage" ), 10, -90, 410, 270, 8, GameRoot.Texts.GetString( 900 + i ), TextAlignment.Center );
+										DescWindow.ActionProcessing( string.Empty );
 									}
 								}
 							}
