@@ -1066,7 +1066,7 @@ public class Match3Cell : ChangeListener
 		}
 	}
 
-	public static new Match3Cell Create(Match3Scene parent)
+	public static Match3Cell Create(Match3Scene parent)
 	{
 		GameObject go = new GameObject();
 		go.transform.parent = parent.gameObject.transform;

@@ -186,7 +186,6 @@ public class MinigameObject : ChangeListener
 	}
 
 	// Update is called once per frame
-	new
 	public	void Update()
 	{
 		if (!UpdateChanger()) 

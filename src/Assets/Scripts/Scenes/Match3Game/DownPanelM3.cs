@@ -276,7 +276,7 @@ public class DownPanelM3 : Window
 	}
 	
 	// Update is called once per frame
-	new void Update()
+	void Update()
 	{
 		if (UpdateWindow() == false)
 			return;

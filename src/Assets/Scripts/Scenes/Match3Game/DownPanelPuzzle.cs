@@ -161,7 +161,7 @@ public class DownPanelPuzzle : Window
 	}
 	
 	// Update is called once per frame
-	new void Update()
+	void Update()
 	{
 		if (UpdateWindow() == false)
 			return;
