@@ -50,10 +50,10 @@ GameRoot.Texts.GetString( 50091 ) + "|" + GameRoot.Texts.GetString( 50092 );
 	{
 		GameObject newObject = new GameObject();
 		newObject.transform.parent = callScene.transform;
-		CreditsScene Creditsscene = newObject.AddComponent<CreditsScene>();
+		CreditsScene creditsScene = newObject.AddComponent<CreditsScene>();
 
-		if( !Creditsscene.Initialize( 
-			callScene, new ParseNodeDeledate( Creditsscene.CreditsObjectsParse ),
+		if( !creditsScene.Initialize( 
+			callScene, new ParseNodeDeledate( creditsScene.CreditsObjectsParse ),
 			"Credit/scene", effect, true ) )
 		{
 			Logger.Message( "Error create Credits scene." );
@@ -61,14 +61,14 @@ GameRoot.Texts.GetString( 50091 ) + "|" + GameRoot.Texts.GetString( 50092 );
 			return null;
 		}
 
-		Creditsscene.textArray = Creditsscene.TEXT.Split( '|' );
+		creditsScene.textArray = creditsScene.TEXT.Split( '|' );
 		List<string> textList = new List<string>();
 
-		for( int i = 0; i < Creditsscene.textArray.GetLength( 0 ); i++ )
+		for( int i = 0; i < creditsScene.textArray.GetLength( 0 ); i++ )
 		{
-			if( Creditsscene.textArray[i].Length > 1 )
+			if( creditsScene.textArray[i].Length > 1 )
 			{
-				textList.Add( Creditsscene.textArray[i] );
+				textList.Add( creditsScene.textArray[i] );
 			}
 		
 		}
@@ -77,40 +77,40 @@ GameRoot.Texts.GetString( 50091 ) + "|" + GameRoot.Texts.GetString( 50092 );
 		{			
 			if( i == 0 || i == 3 || i == 6 || i == 9 || i == 12 || i == 16 || i == 31 || i == 34 || i == 37 || i == 40 )
 			{
-				Creditsscene.creditsTextsList.Add( 
+				creditsScene.creditsTextsList.Add( 
 					TextLabel.Create( newObject, "default", "red" ) );
-				Creditsscene.creditsTextsList[i].TextSize = 10;
+				creditsScene.creditsTextsList[i].TextSize = 10;
 			}
 			else
 			{
-			Creditsscene.creditsTextsList.Add( 
+			creditsScene.creditsTextsList.Add( 
 				TextLabel.Create( newObject, "default", "yellow" ) );
-				Creditsscene.creditsTextsList[i].TextSize = 7;
+				creditsScene.creditsTextsList[i].TextSize = 7;
 			}
-			Creditsscene.creditsTextsList[i].Text = textList[i];
-			Creditsscene.creditsTextsList[i].name = "word" + i;
-			Creditsscene.creditsTextsList[i].Position = new Vector3( 350, ( -10 + -30 * i ), 0 );
-			Creditsscene.creditsTextsList[i].Depth = -37;
+			creditsScene.creditsTextsList[i].Text = textList[i];
+			creditsScene.creditsTextsList[i].name = "word" + i;
+			creditsScene.creditsTextsList[i].Position = new Vector3( 350, ( -10 + -30 * i ), 0 );
+			creditsScene.creditsTextsList[i].Depth = -37;
 		}
 
-		Creditsscene.GetButton( "BackButton" ).Depth = -37.1f;
-		Creditsscene.GetSprite( "PanelBack" ).Depth = -37f;
-		Creditsscene.GetButton( "1" ).Visible = false;
-		Creditsscene.GetButton( "1" ).Position = new Vector3( -100, -100, 1 );
-		Creditsscene.GetButton( "BackButton" ).OnPress += Creditsscene.OkPress;
-		Creditsscene.Depth = -35.1f;
+		creditsScene.GetButton( "BackButton" ).Depth = -37.1f;
+		creditsScene.GetSprite( "PanelBack" ).Depth = -37f;
+		creditsScene.GetButton( "1" ).Visible = false;
+		creditsScene.GetButton( "1" ).Position = new Vector3( -100, -100, 1 );
+		creditsScene.GetButton( "BackButton" ).OnPress += creditsScene.OkPress;
+		creditsScene.Depth = -35.1f;
 
-		Creditsscene.OnDestroyDelegate = new VoidDelegateVoid( 
+		creditsScene.OnDestroyDelegate = new VoidDelegateVoid( 
 			delegate()
 		{
-			Creditsscene.Enabled = false;
+			creditsScene.Enabled = false;
 		} );
 
-		Creditsscene.ActionProcessing( string.Empty );
+		creditsScene.ActionProcessing( string.Empty );
 
-		Creditsscene.Show( 0.5f );
+		creditsScene.Show( 0.5f );
 
-		return Creditsscene;
+		return creditsScene;
 	}
 
 	void OkPress()
