@@ -115,59 +115,59 @@ public class PipesMiniGame : MinigameAbstract
 				int t = GetElementData(x,y);
 				if ( t > 0 )
 				{
-					MinigameObject pipe_ = MinigameObject.Create(gameObject);
-					pipe_.Type = t;
+					MinigameObject pipe = MinigameObject.Create(gameObject);
+					pipe.Type = t;
 					if(t < 3)
 					{
-						pipe_.Picture = Sprite.Create(pipe_.gameObject,gameObject.name, "Truba1");
-						pipe_.SecondPicture = Sprite.Create(pipe_.gameObject,gameObject.name, "Truba1a");
+						pipe.Picture = Sprite.Create(pipe.gameObject,gameObject.name, "Truba1");
+						pipe.SecondPicture = Sprite.Create(pipe.gameObject,gameObject.name, "Truba1a");
 					}
 					else
 					{
-						pipe_.Picture = Sprite.Create(pipe_.gameObject,gameObject.name, "Truba2");
-						pipe_.SecondPicture = Sprite.Create(pipe_.gameObject,gameObject.name, "Truba2a");
+						pipe.Picture = Sprite.Create(pipe.gameObject,gameObject.name, "Truba2");
+						pipe.SecondPicture = Sprite.Create(pipe.gameObject,gameObject.name, "Truba2a");
 					}
 
 					if(this.name == "River Puzzle2" && mObjects.Count == 0)
-					pipe_.Position = new Vector3(692f,pipe_.Position.y,1f);
+					pipe.Position = new Vector3(692f,pipe.Position.y,1f);
 					if(this.name == "River Puzzle3" && mObjects.Count == 0)
 				    {
-					pipe_.Position = new Vector3(308f,pipe_.Position.y,1f);
-					Debug.Log(pipe_.Position.x);
+					pipe.Position = new Vector3(308f,pipe.Position.y,1f);
+					Debug.Log(pipe.Position.x);
 					}
 
 
 					
-					mObjects.Add(pipe_.Picture);
-				    mObjectsAdd.Add(pipe_.SecondPicture);
+					mObjects.Add(pipe.Picture);
+				    mObjectsAdd.Add(pipe.SecondPicture);
 					if (t == 2) 
 					{
-						pipe_.Angles = new Vector3(0f,0f,90f);
+						pipe.Angles = new Vector3(0f,0f,90f);
 					}
 					if (t == 4) 
 					{
-						pipe_.Angles = new Vector3(0f,0f,270f);
+						pipe.Angles = new Vector3(0f,0f,270f);
 					}
 					if (t == 5) 
 					{
-						pipe_.Angles = new Vector3(0f,0f,180f);
+						pipe.Angles = new Vector3(0f,0f,180f);
 					}
 					if (t == 6) 
 					{
-						pipe_.Angles = new Vector3(0f,0f,90f);
+						pipe.Angles = new Vector3(0f,0f,90f);
 					}
-					pipe_.TrueAngles = pipe_.Angles;
-					pipe_.Position = new Vector3(positionX,positionY,0f);
-					pipe_.Depth = -1;
-					pipe_.Region = new Region();
-					pipe_.Region.Ciled = true;
-					pipe_.Region.Add(new Vector2(-32+positionX, -32+positionY));
-					pipe_.Region.Add(new Vector2(32+positionX, -32+positionY));
-					pipe_.Region.Add(new Vector2(32+positionX, 32+positionY));
-					pipe_.Region.Add(new Vector2(-32+positionX, 32+positionY));
+					pipe.TrueAngles = pipe.Angles;
+					pipe.Position = new Vector3(positionX,positionY,0f);
+					pipe.Depth = -1;
+					pipe.Region = new Region();
+					pipe.Region.Ciled = true;
+					pipe.Region.Add(new Vector2(-32+positionX, -32+positionY));
+					pipe.Region.Add(new Vector2(32+positionX, -32+positionY));
+					pipe.Region.Add(new Vector2(32+positionX, 32+positionY));
+					pipe.Region.Add(new Vector2(-32+positionX, 32+positionY));
 					
-					pipe_.gameObject.name = "Tile"+index.ToString();
-					mElements.Add("Tile" + index.ToString(), pipe_);
+					pipe.gameObject.name = "Tile"+index.ToString();
+					mElements.Add("Tile" + index.ToString(), pipe);
 
 					index++;
 				}
